@@ -1,0 +1,128 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Forms;
+using Norrelix.Mvvm.ViewModel;
+using Norrelix.Mvvm.ViewModel.Helpers;
+using Telerik.Windows.Controls;
+using MessageBox = Norrelix.Mvvm.Platforms.Wpf.Views.MessageBox;
+using UserControl = System.Windows.Controls.UserControl;
+
+namespace Norrelix.Mvvm.Platforms.Wpf.Views
+{
+    /// <summary>
+    /// User control that connects its view model's message box and picker requests to dialogs, like
+    /// the windows.
+    /// </summary>
+    public class NorrelixUserControl : UserControl
+    {
+        public NorrelixUserControl()
+        {
+            Loaded += NorrelixUserControl_Loaded;
+        }
+        public VmBase ViewModel { get; protected set; }
+
+        public Action LoadAction { get; set; }
+
+        private void NorrelixUserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+            // Init runs on every Loaded event, and a control is loaded again each time it is put
+            // back in the visual tree.
+            ViewModel.Init();
+            // These subscriptions are added on each load and never removed.
+            ViewModel.AsyncMessageBoxEventHandler += ViewModel_AsyncMessageBoxEventHandler;
+            ViewModel.MessageBoxEventHandler += ViewModel_MessageBoxEventHandler;
+            ViewModel.PickFileAsync += ViewModelOnPickFileAsync;
+            ViewModel.PickFolderAsync += ViewModelOnPickFolderAsync;
+            LoadAction?.Invoke();
+        }
+
+        private async Task<string> ViewModelOnPickFolderAsync(object sender, EventArgs eventArgs)
+        {
+            var result = await Task.Factory.StartNew(() =>
+            {
+                string selectedPath = null;
+                // FolderBrowserDialog needs an STA thread, so it runs on its own thread that the
+                // task joins.
+                var t = new Thread((ThreadStart)(() =>
+                {
+                    var dialog = new FolderBrowserDialog { ShowNewFolderButton = false };
+                    // Only Cancel leaves the path null; any other result returns SelectedPath.
+                    if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
+                    {
+                        return;
+                    }
+                    selectedPath = dialog.SelectedPath;
+                }));
+
+                t.SetApartmentState(ApartmentState.STA);
+                t.Start();
+                t.Join();
+                return selectedPath;
+            });
+
+            return result;
+        }
+
+        private async Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
+        {
+            // The dialog opens on a pool thread and is not owned by any window.
+            var result = await Task.Factory.StartNew(() =>
+            {
+                var openFileDialog = new Microsoft.Win32.OpenFileDialog();
+                if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))
+                {
+                    openFileDialog.Filter = pickFileAsyncEventArgs.Filter;
+                }
+                if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.DefaultExtension))
+                {
+                    openFileDialog.DefaultExt = pickFileAsyncEventArgs.DefaultExtension;
+                }
+                var dialogResult = openFileDialog.ShowDialog();
+
+                // A cancelled dialog returns false with an empty file name, which gives null here.
+                if (dialogResult == null || string.IsNullOrWhiteSpace(openFileDialog.FileName))
+                {
+                    return null;
+                }
+
+                return openFileDialog.FileName;
+            });
+            return result;
+        }
+        /// <summary>
+        ///     This method will show a message box that displays synchronously.
+        ///     It also pauses any code execution until the Message Box is closed.
+        /// </summary>
+        /// <param name="e">Contains the message and title of the error that (maybe) is shown.</param>
+        private static async Task ViewModel_MessageBoxEventHandler(object sender, MessageBoxEventArgs e)
+        {
+            MessageBox.Show(e);
+        }
+
+        /// <summary>
+        ///     / This method will show a message box that displays asynchronously.
+        ///     It will NOT pause any code execution until the Message Box is closed.
+        /// </summary>
+        /// <param name="e">Contains the message and title of the error that (maybe) is shown.</param>
+        private async Task ViewModel_AsyncMessageBoxEventHandler(object sender, MessageBoxEventArgs e)
+        {
+            await MessageBox.ShowAsync(e);
+        }
+
+        public string ShowFilePicker(string defaultExtension = null, string filter = null)
+        {
+            var dialog = new Microsoft.Win32.OpenFileDialog
+            {
+                DefaultExt = defaultExtension,
+                Filter = filter
+            };
+
+            var result = dialog.ShowDialog();
+            // Returns null unless the dialog result is true.
+            return result == true ? dialog.FileName : null;
+        }
+    }
+}
