@@ -89,9 +89,10 @@ namespace Norrelix.Mvvm.Platforms.Wpf
         public override async Task SwitchPage(VmBase viewModel, Type viewType, NavigateEventArgs args, bool isNewViewModel = false)
         {
             // The view model is initialized before the window exists, so the view's constructor
-            // receives a ready view model.
+            // receives a ready view model; the view's own InitializeViewModel(true) then does not
+            // run it again.
             viewModel.SetNavigator(this);
-            await viewModel.InitializeViewModel();
+            await viewModel.InitializeViewModel(true);
 
             // Window creation and showing must run on the UI thread, whichever thread finished the
             // initialization.

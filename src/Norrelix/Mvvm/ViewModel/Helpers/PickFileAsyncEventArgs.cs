@@ -1,0 +1,11 @@
+using System;
+
+namespace Norrelix.Mvvm.ViewModel.Helpers
+{
+    public class PickFileAsyncEventArgs : EventArgs
+    {
+        public string Filter { get; set; }
+
+        public string DefaultExtension { get; set; }
+    }
+}
