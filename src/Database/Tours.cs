@@ -1,0 +1,85 @@
+using System.Collections.Generic;
+using Database.Enums;
+using Exchange.Export;
+
+namespace Database
+{
+    public class TblTour
+    {
+        public int Id { get; set; }
+
+        public bool IsCircularCourse { get; set; }
+
+        public int? TblVideo360ContainerId { get; set; }
+
+        public virtual TblVideo360Container TblVideo360Container { get; set; }
+
+        /// <summary>
+        /// The route, in order.
+        /// </summary>
+        public virtual ICollection<TblCoordinates> TblTourPoints { get; set; } = new List<TblCoordinates>();
+
+        public virtual ICollection<TblTourSyncPoints> TblTourSyncPoints { get; set; } = new List<TblTourSyncPoints>();
+    }
+
+    /// <summary>
+    /// A point of a tour's route. The tour's id is part of the key, so a point taken out of the
+    /// tour's list is deleted.
+    /// </summary>
+    public class TblCoordinates
+    {
+        public int Id { get; set; }
+
+        public int TourId { get; set; }
+
+        public ExVector Vector { get; set; } = new ExVector();
+    }
+
+    /// <summary>
+    /// Pins a video time to a route position. The tour's id is part of the key, so a sync point
+    /// taken out of the tour's list is deleted.
+    /// </summary>
+    public class TblTourSyncPoints
+    {
+        public int Id { get; set; }
+
+        public int TourId { get; set; }
+
+        public int TimeId { get; set; }
+
+        public double Latitude { get; set; }
+
+        public double Longitude { get; set; }
+    }
+
+    public class TblVideo360Container
+    {
+        public int Id { get; set; }
+
+        public string Title { get; set; }
+
+        public string Description { get; set; }
+
+        public int VideoLength { get; set; }
+
+        public int? VideoLowId { get; set; }
+
+        public virtual TblVideo VideoLow { get; set; }
+    }
+
+    public class TblVideo
+    {
+        public int Id { get; set; }
+
+        public EnumContentState ContentState { get; set; }
+
+        /// <summary>
+        /// Names the asset in the media store.
+        /// </summary>
+        public string Tag { get; set; }
+
+        public EnumVideoType VideoType { get; set; }
+
+        public string OriginalName { get; set; }
+    }
+}
