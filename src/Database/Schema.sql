@@ -90,6 +90,8 @@ CREATE TABLE "TblVideo360Container" (
 );
 CREATE TABLE "TblTour" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER NOT NULL,
+    "Description" TEXT,
     "IsCircularCourse" INTEGER NOT NULL,
     "TblVideo360ContainerId" INTEGER REFERENCES "TblVideo360Container" ("Id")
 );
@@ -108,4 +110,9 @@ CREATE TABLE "TblTourSyncPoints" (
     "Latitude" REAL NOT NULL,
     "Longitude" REAL NOT NULL,
     UNIQUE ("Id", "TourId")
+);
+CREATE TABLE "TblPoi" (
+    "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER NOT NULL,
+    "Description" TEXT
 );

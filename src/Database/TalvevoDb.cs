@@ -32,6 +32,8 @@ namespace Database
 
         public DbSet<TblTour> TblTours { get; set; }
 
+        public DbSet<TblPoi> TblPois { get; set; }
+
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
             // Tables are named like their entities.

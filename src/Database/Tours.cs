@@ -8,6 +8,10 @@ namespace Database
     {
         public int Id { get; set; }
 
+        public int ProjectId { get; set; }
+
+        public string Description { get; set; }
+
         public bool IsCircularCourse { get; set; }
 
         public int? TblVideo360ContainerId { get; set; }
@@ -20,6 +24,18 @@ namespace Database
         public virtual ICollection<TblCoordinates> TblTourPoints { get; set; } = new List<TblCoordinates>();
 
         public virtual ICollection<TblTourSyncPoints> TblTourSyncPoints { get; set; } = new List<TblTourSyncPoints>();
+    }
+
+    /// <summary>
+    /// A point of interest.
+    /// </summary>
+    public class TblPoi
+    {
+        public int Id { get; set; }
+
+        public int ProjectId { get; set; }
+
+        public string Description { get; set; }
     }
 
     /// <summary>

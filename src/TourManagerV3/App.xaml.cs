@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Windows;
-using TALVEVO.TourManager.Helpers;
 using TALVEVO.TourManagerV3.Properties;
 using Norrelix.Mvvm.ViewModel;
 

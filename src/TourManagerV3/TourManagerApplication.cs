@@ -10,7 +10,6 @@ using Norrelix.Mvvm.Platforms.Wpf;
 using Norrelix.Mvvm.ViewModel;
 using Database;
 using TALVEVO.TourManager.Controls.MapEditor;
-using TALVEVO.TourManager.Helpers;
 using TALVEVO.TourManagerV3.NorrelixMvvm;
 using TALVEVO.TourManagerV3.ViewModel;
 using TALVEVO.TourManagerV3.Views;

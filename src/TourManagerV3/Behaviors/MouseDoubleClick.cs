@@ -2,9 +2,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Input;
-using Telerik.Windows.Controls.GridView;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.Interactivity;
 
 namespace TALVEVO.TourManagerV3.Behaviors
 {

@@ -8,7 +8,8 @@ using Telerik.Windows;
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.TreeView;
 using Telerik.Windows.DragDrop;
-using Telerik.Windows.DragDrop.Behaviors;
+using DragEventArgs = Telerik.Windows.DragDrop.DragEventArgs;
+using GiveFeedbackEventArgs = Telerik.Windows.DragDrop.GiveFeedbackEventArgs;
 
 namespace TALVEVO.TourManagerV3.Behaviors
 {

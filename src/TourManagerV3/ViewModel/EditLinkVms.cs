@@ -6,10 +6,7 @@ using System.Reflection;
 using Norrelix.Mvvm.ViewModel;
 using Database;
 using Database.Enums;
-using TALVEVO.MediaStorage.Helper;
-using TALVEVO.TourManagerV3.Classes;
 using TALVEVO.TourManagerV3.Enums;
-using TALVEVO.TourManagerV3.Messaging;
 
 namespace TALVEVO.TourManagerV3.ViewModel
 {

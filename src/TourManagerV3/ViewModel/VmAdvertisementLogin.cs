@@ -3,6 +3,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using Norrelix.Log.Producer;
+using static Norrelix.Log.Producer.Logging;
 using Norrelix.Mvvm.ViewModel;
 using Database;
 using Exchange.Helper;

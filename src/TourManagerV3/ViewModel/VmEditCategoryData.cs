@@ -2,7 +2,7 @@ using System;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
-using Norrelix.Log.Producer.Logging;
+using Norrelix.Log.Producer;
 using Norrelix.Mvvm.ViewModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Threading;
@@ -10,11 +10,9 @@ using Database.Enums;
 using TALVEVO.TourManagerV3.NorrelixMvvm;
 using TALVEVO.TourManagerV3.Enums;
 using TALVEVO.TourManagerV3.Helpers;
-using TALVEVO.TourManagerV3.View;
 using Database;
 using System.Data.Entity.Validation;
 using Telerik.Windows.Controls;
-using ViewModel;
 
 namespace TALVEVO.TourManagerV3.ViewModel
 {

@@ -3,15 +3,13 @@ using System.Data.Entity;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
-using Norrelix.Log.Producer.Logging;
+using Norrelix.Log.Producer;
 using Norrelix.Mvvm.ViewModel;
 using TALVEVO.TourManagerV3.NorrelixMvvm;
 using TALVEVO.TourManagerV3.Enums;
 using TALVEVO.TourManagerV3.Helpers;
-using TALVEVO.TourManagerV3.View;
 using Database;
 using Database.Enums;
-using ViewModel;
 
 namespace TALVEVO.TourManagerV3.ViewModel
 {

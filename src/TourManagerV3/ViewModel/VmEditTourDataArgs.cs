@@ -1,9 +1,8 @@
-using Norrelix.Log.Producer.Logging;
+using Norrelix.Log.Producer;
 using Norrelix.Mvvm.ViewModel;
 using TALVEVO.TourManagerV3.NorrelixMvvm;
 using TALVEVO.TourManagerV3.Enums;
 using TALVEVO.TourManagerV3.Helpers;
-using TALVEVO.TourManagerV3.View;
 using Database;
 using Database.Enums;
 using System.Data.Entity;

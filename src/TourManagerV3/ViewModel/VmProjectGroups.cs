@@ -6,8 +6,9 @@ using System.Data.Services.Client;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Norrelix.Log.Producer.Logging;
+using static Norrelix.Log.Producer.Logging;
 using Norrelix.Mvvm.ViewModel;
+using Database;
 using TALVEVO.TourManagerV3.Models;
 using TALVEVO.TourManagerV3.Properties;
 

@@ -3,9 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using Norrelix.Mvvm.Platforms.Wpf.Views;
 using Norrelix.Mvvm.ViewModel;
-using TALVEVO.MediaStorage.Helper;
 using TALVEVO.TourManagerV3.NorrelixMvvm;
-using TALVEVO.TourManagerV3.Libs.Extensions;
 using TALVEVO.TourManagerV3.ViewModel;
 using Telerik.Windows.Controls;
 

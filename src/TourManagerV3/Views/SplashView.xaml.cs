@@ -1,7 +1,6 @@
 using System;
 using System.Windows.Threading;
 using Norrelix.Mvvm.Platforms.Wpf.Views;
-using TALVEVO.TourManagerV3.Libs.Extensions;
 using TALVEVO.TourManagerV3.ViewModel;
 using Telerik.Windows.Controls;
 using Application = System.Windows.Application;

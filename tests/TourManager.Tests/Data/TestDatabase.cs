@@ -3,6 +3,11 @@ using System.Data.SQLite;
 using System.IO;
 using System.Runtime.InteropServices;
 using Xunit;
+#if NETCOREAPP
+using System.Data.Entity;
+using System.Data.Entity.Core.Common;
+using System.Data.SQLite.EF6;
+#endif
 
 // The database folder is one setting for the whole test run.
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -15,6 +20,37 @@ namespace TourManager.Tests.Data
     /// </summary>
     public static class TestDatabase
     {
+#if NETCOREAPP
+        /// <summary>
+        /// .NET has no system.data config section: EF6 gets the SQLite provider here.
+        /// </summary>
+        private class SQLiteConfiguration : DbConfiguration
+        {
+            public SQLiteConfiguration()
+            {
+                // The provider's own service lookup calls into a newer System.Data.SQLite than 1.0.111,
+                // so its services are taken from the instance that EF's configuration loading uses.
+                var services = (DbProviderServices)typeof(SQLiteProviderFactory).Assembly
+                    .GetType("System.Data.SQLite.EF6.SQLiteProviderServices")
+                    .GetField("Instance", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic)
+                    .GetValue(null);
+                SetProviderFactory("System.Data.SQLite", SQLiteFactory.Instance);
+                SetProviderFactory("System.Data.SQLite.EF6", SQLiteProviderFactory.Instance);
+                SetProviderServices("System.Data.SQLite", services);
+                SetProviderServices("System.Data.SQLite.EF6", services);
+            }
+        }
+
+        static TestDatabase()
+        {
+            // What the binding redirect in App.config does on .NET Framework: the EF6 provider asks
+            // for System.Data.SQLite 1.0.115.5 and gets 1.0.111.
+            System.Runtime.Loader.AssemblyLoadContext.Default.Resolving += (context, name) =>
+                name.Name == "System.Data.SQLite" ? typeof(SQLiteConnection).Assembly : null;
+            DbConfiguration.SetConfiguration(new SQLiteConfiguration());
+        }
+
+#endif
         /// <summary>
         /// Why no database can open here, or null where one can.
         /// </summary>
@@ -25,6 +61,12 @@ namespace TourManager.Tests.Data
             var folder = Path.Combine(Path.GetTempPath(), "TalvevoDbTests", Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             AppDomain.CurrentDomain.SetData("DataDirectory", folder);
+            // EF runs the initializer once per connection string and process; the new file needs it
+            // again.
+            using (var db = new Database.TalvevoDb())
+            {
+                db.Database.Initialize(true);
+            }
         }
 
         private static string FindUnavailableReason()

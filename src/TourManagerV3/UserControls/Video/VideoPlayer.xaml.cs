@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Norrelix.Log.Producer.Logging;
+using static Norrelix.Log.Producer.Logging;
 using Norrelix.Mvvm.ViewModel;
 using Database;
 using Database.Enums;

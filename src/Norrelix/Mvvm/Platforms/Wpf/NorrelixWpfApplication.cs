@@ -25,9 +25,10 @@ namespace Norrelix.Mvvm.Platforms.Wpf
 
             Version = "Version ";
 
-            // CurrentDeployment throws when the app was not started through ClickOnce, as in a
-            // debugging session, so the DEV marker replaces the lookup there.
-            if (Debugger.IsAttached)
+            // CurrentDeployment throws unless the program was installed through ClickOnce, so the
+            // deployment version is read only for a network-deployed program; any other start (a
+            // debugging session, the built exe) shows the DEV marker instead.
+            if (!ApplicationDeployment.IsNetworkDeployed)
                 Version += "DEV";
             else
             {

@@ -31,6 +31,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private void NorrelixRadRibbonWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            // The view's bindings read the view model.
+            DataContext = ViewModel;
             // When the ribbon sits inside a host window, that host gets the taskbar entry, title
             // and icon.
             var window = this.ParentOfType<Window>();

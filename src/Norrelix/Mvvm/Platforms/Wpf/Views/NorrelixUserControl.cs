@@ -26,6 +26,19 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         public Action LoadAction { get; set; }
 
+        /// <summary>
+        /// The view model is the data context of the control's root child, not of the control, so
+        /// that the host's bindings on the control keep the host's data context.
+        /// </summary>
+        protected override void OnContentChanged(object oldContent, object newContent)
+        {
+            base.OnContentChanged(oldContent, newContent);
+            if (newContent is FrameworkElement root)
+            {
+                root.DataContext = ViewModel;
+            }
+        }
+
         private void NorrelixUserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // Init runs on every Loaded event, and a control is loaded again each time it is put

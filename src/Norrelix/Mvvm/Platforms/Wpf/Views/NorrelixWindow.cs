@@ -35,6 +35,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private void NorrelixWindow_Loaded(object sender, RoutedEventArgs e)
         {
+            // The view's bindings read the view model.
+            DataContext = ViewModel;
             ShowInTaskbar = true;
             // A window icon set in XAML is kept; only a missing icon is replaced by the default.
             if (Icon == null)

@@ -1,0 +1,34 @@
+using System.Configuration;
+
+namespace TALVEVO.TourManagerV3.Properties
+{
+    /// <summary>
+    /// The program's settings, kept per user and saved when the program exits.
+    /// </summary>
+    internal sealed class Settings : ApplicationSettingsBase
+    {
+        public static Settings Default { get; } = (Settings)Synchronized(new Settings());
+
+        /// <summary>
+        /// The folder the tour videos are downloaded to and played from.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string DefaultVideoTmpPath
+        {
+            get { return (string)this[nameof(DefaultVideoTmpPath)]; }
+            set { this[nameof(DefaultVideoTmpPath)] = value; }
+        }
+
+        /// <summary>
+        /// The key for the Bing Maps services (elevation).
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string BingKey
+        {
+            get { return (string)this[nameof(BingKey)]; }
+            set { this[nameof(BingKey)] = value; }
+        }
+    }
+}

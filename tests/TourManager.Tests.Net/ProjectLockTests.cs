@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using Database;
+using TALVEVO.TourManagerV3;
+using TourManager.Tests.Data;
+using Xunit;
+
+namespace TourManager.Tests.Net
+{
+    /// <summary>
+    /// The edit lock that TourManagerApplication.CurrentProjectId takes and releases.
+    /// </summary>
+    public class ProjectLockTests
+    {
+        private static int AddProject(string lockedBy = null)
+        {
+            using (var db = new TalvevoDb())
+            {
+                var master = new TblProjectMaster { Name = "Harbour" };
+                var project = new TblProject { IsLockedForEditing = lockedBy != null, IsLockedByUserName = lockedBy };
+                master.TblProjects.Add(project);
+                db.TblProjectsMasters.Add(master);
+                db.SaveChanges();
+                return project.Id;
+            }
+        }
+
+        private static TblProject Read(int projectId)
+        {
+            using (var db = new TalvevoDb())
+            {
+                return db.TblProjects.AsNoTracking().Single(x => x.Id == projectId);
+            }
+        }
+
+        [DatabaseFact]
+        public void OpeningAProjectLocksItUnderThisMachinesName()
+        {
+            TestDatabase.UseNewDatabase();
+            var projectId = AddProject();
+
+            var application = new TourManagerApplication { CurrentProjectId = projectId };
+
+            Assert.Equal(projectId, application.CurrentProjectId);
+            Assert.True(Read(projectId).IsLockedForEditing);
+            Assert.Equal(Environment.MachineName, Read(projectId).IsLockedByUserName);
+        }
+
+        [DatabaseFact]
+        public void AProjectLockedByAnotherMachineIsRefused()
+        {
+            TestDatabase.UseNewDatabase();
+            var projectId = AddProject("OTHER-PC");
+
+            var application = new TourManagerApplication { CurrentProjectId = projectId };
+
+            Assert.Equal(-1, application.CurrentProjectId);
+            Assert.True(application.CanceledLoadingFromStartPara);
+            Assert.Equal("OTHER-PC", Read(projectId).IsLockedByUserName);
+        }
+
+        [DatabaseFact]
+        public void SwitchingProjectsFreesTheOldLock()
+        {
+            TestDatabase.UseNewDatabase();
+            var first = AddProject();
+            var second = AddProject();
+            var application = new TourManagerApplication { CurrentProjectId = first };
+
+            application.CurrentProjectId = second;
+
+            Assert.False(Read(first).IsLockedForEditing);
+            Assert.Null(Read(first).IsLockedByUserName);
+            Assert.True(Read(second).IsLockedForEditing);
+        }
+    }
+}
