@@ -96,6 +96,8 @@ namespace Database
     {
         public int Id { get; set; }
 
+        public int? ProjectId { get; set; }
+
         public string Name { get; set; }
 
         public string Glyphicon { get; set; }

@@ -22,6 +22,8 @@ namespace Database
 
         public string Commissionnumber { get; set; }
 
+        public string Description { get; set; }
+
         public int? ProjectGroupId { get; set; }
 
         public bool AdvertisementAvailable { get; set; }
@@ -40,6 +42,10 @@ namespace Database
     {
         public int Id { get; set; }
 
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
         public int ProjectMasterId { get; set; }
 
         public virtual TblProjectMaster ProjectMaster { get; set; }
@@ -55,5 +61,7 @@ namespace Database
         /// The name of the machine that holds the edit lock.
         /// </summary>
         public string IsLockedByUserName { get; set; }
+
+        public virtual ICollection<TblLink> TblLinks { get; set; } = new List<TblLink>();
     }
 }

@@ -11,6 +11,7 @@ CREATE TABLE "TblProjectMaster" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
     "Name" TEXT,
     "Commissionnumber" TEXT,
+    "Description" TEXT,
     "ProjectGroupId" INTEGER REFERENCES "TblProjectGroup" ("Id"),
     "AdvertisementAvailable" INTEGER NOT NULL,
     "AdvertisementUserName" TEXT,
@@ -18,6 +19,8 @@ CREATE TABLE "TblProjectMaster" (
 );
 CREATE TABLE "TblProject" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "Name" TEXT,
+    "Description" TEXT,
     "ProjectMasterId" INTEGER NOT NULL REFERENCES "TblProjectMaster" ("Id"),
     "DefaultTourManagerLanguage" TEXT,
     "IsLockedForEditing" INTEGER NOT NULL,
@@ -66,6 +69,7 @@ CREATE TABLE "TblLevel" (
 );
 CREATE TABLE "TblLink" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER REFERENCES "TblProject" ("Id"),
     "Name" TEXT,
     "Glyphicon" TEXT,
     "LinkBehavior" INTEGER NOT NULL,

@@ -53,7 +53,8 @@ namespace Database
             modelBuilder.Entity<TblTour>()
                 .HasMany(t => t.TblTourSyncPoints).WithRequired().HasForeignKey(s => s.TourId);
 
-            modelBuilder.Entity<TblLink>();
+            modelBuilder.Entity<TblProject>()
+                .HasMany(p => p.TblLinks).WithOptional().HasForeignKey(l => l.ProjectId);
         }
     }
 }

@@ -14,15 +14,7 @@ namespace TourManager.Tests.Net
     {
         private static int AddProject(string lockedBy = null)
         {
-            using (var db = new TalvevoDb())
-            {
-                var master = new TblProjectMaster { Name = "Harbour" };
-                var project = new TblProject { IsLockedForEditing = lockedBy != null, IsLockedByUserName = lockedBy };
-                master.TblProjects.Add(project);
-                db.TblProjectsMasters.Add(master);
-                db.SaveChanges();
-                return project.Id;
-            }
+            return Seed.Project(lockedBy).Id;
         }
 
         private static TblProject Read(int projectId)
