@@ -38,12 +38,18 @@ namespace Database
     {
         public int Id { get; set; }
 
+        public int? ProjectId { get; set; }
+
         public string Description { get; set; }
     }
 
     public class TblOverlay
     {
         public int Id { get; set; }
+
+        public int? ProjectId { get; set; }
+
+        public string Description { get; set; }
     }
 
     public class TblCategory

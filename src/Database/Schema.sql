@@ -43,10 +43,13 @@ CREATE TABLE "TblLanguage" (
 );
 CREATE TABLE "TblImage" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER,
     "Description" TEXT
 );
 CREATE TABLE "TblOverlay" (
-    "Id" INTEGER PRIMARY KEY AUTOINCREMENT
+    "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER,
+    "Description" TEXT
 );
 CREATE TABLE "TblCategory" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,

@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Database;
+using Norrelix.Log.Producer;
+using Norrelix.Log.Producer.Common;
 using Norrelix.Mvvm.ViewModel;
 using TALVEVO.TourManagerV3;
 
@@ -42,10 +44,12 @@ namespace TourManager.Tests.Net
     public static class Seed
     {
         /// <summary>
-        /// The program's application object, registered as the program registers it.
+        /// The program's application object, registered as the program registers it, with the
+        /// log it starts.
         /// </summary>
         public static TourManagerApplication Application()
         {
+            Logging.Initialize(new XmlLogProducer(System.IO.Path.GetTempFileName(), 100, LogEntryType.Debug, false, true, true));
             var application = new TourManagerApplication();
             Ioc.Instance.RegisterInstance(application);
             return application;

@@ -181,7 +181,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
             bool newLevel = false;
 
             // Only Description, IsDeactived, the default-language header text and the overlay are
-            // copied across; SortIndex and other fields of LevelLocal are not written.
+            // copied across, and for a new level its SortIndex.
             if (this.LevelLocal.Id < 0)
             {
                 newLevel = true;
@@ -189,6 +189,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
                 // row created in the constructor is used only as an edit buffer.
                 LevelFromDatabase = new TblLevel { Id = -1, 
                     ProjectId = this._tma.CurrentProjectId,
+                    SortIndex = this.LevelLocal.SortIndex,
                     HeaderText = new TblLanguage
                     {
                         ContentType = EnumLanguageContentType.Label,
@@ -201,6 +202,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
             else
             {
                 LevelFromDatabase = this.Db.TblLevel.First(x => x.Id == LevelLocal.Id);
+                // A level stored without a header text gets the row the constructor made for it.
+                LevelFromDatabase.HeaderText = LevelFromDatabase.HeaderText ?? LevelLocal.HeaderText;
             }
 
 
