@@ -94,7 +94,7 @@ namespace Telerik.Windows.Controls
         private void OnDragDropCompleted(object sender, DragDropCompletedEventArgs e)
         {
             var options = DragDropPayloadManager.GetDataFromObject(e.Data, TreeViewDragDropOptions.Key) as TreeViewDragDropOptions;
-            if (options == null || e.Effects == DragDropEffects.None || options.DropAction != DropAction.Move)
+            if (options == null || e.Effects != DragDropEffects.Move || options.DropAction != DropAction.Move)
             {
                 return;
             }

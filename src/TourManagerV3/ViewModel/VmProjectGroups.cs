@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Data.Entity;
 using System.Data.Services.Client;
 using System.Linq;
@@ -31,8 +32,26 @@ namespace TALVEVO.TourManagerV3.ViewModel
             get { return _projectMasters; }
             set
             {
+                _projectMasters.CollectionChanged -= ProjectMastersOnCollectionChanged;
                 _projectMasters = value;
+                _projectMasters.CollectionChanged += ProjectMastersOnCollectionChanged;
                 this.OnPropertyChanged("ProjectMasters");
+            }
+        }
+
+        /// <summary>
+        /// A master dragged out of a group is added to this list by the list's drag and drop
+        /// behaviour; it leaves its group here.
+        /// </summary>
+        private async void ProjectMastersOnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            if (e.Action != NotifyCollectionChangedAction.Add)
+            {
+                return;
+            }
+            foreach (ProjectGroupItem item in e.NewItems)
+            {
+                await DeleteGroupProject_Execute(item.Id);
             }
         }
         public ObservableCollection<ProjectGroupModel> ProjectGroups

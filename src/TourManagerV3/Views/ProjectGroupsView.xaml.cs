@@ -65,7 +65,11 @@ namespace TALVEVO.TourManagerV3.Views
             // The hovered group is recorded in the "DropDetails" payload so the drop indication
             // follows it.
             var payD = DragDropPayloadManager.GetDataFromObject(e.Data, "DropDetails") as DropIndicationDetails;
-            payD.CurrentDraggedOverItem = dropTargetItemContainer.Item;
+            // A drag that starts in the tree itself carries no drop details.
+            if (payD != null)
+            {
+                payD.CurrentDraggedOverItem = dropTargetItemContainer.Item;
+            }
             e.Handled = true;
         }
 
