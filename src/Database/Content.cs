@@ -41,6 +41,11 @@ namespace Database
         public int? ProjectId { get; set; }
 
         public string Description { get; set; }
+
+        /// <summary>
+        /// The address of the image in its high resolution.
+        /// </summary>
+        public string ImageHigh { get; set; }
     }
 
     public class TblOverlay
@@ -50,6 +55,11 @@ namespace Database
         public int? ProjectId { get; set; }
 
         public string Description { get; set; }
+
+        /// <summary>
+        /// The address format of the overlay's map tiles.
+        /// </summary>
+        public string OverlayUri { get; set; }
     }
 
     public class TblCategory

@@ -44,12 +44,14 @@ CREATE TABLE "TblLanguage" (
 CREATE TABLE "TblImage" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
     "ProjectId" INTEGER,
-    "Description" TEXT
+    "Description" TEXT,
+    "ImageHigh" TEXT
 );
 CREATE TABLE "TblOverlay" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
     "ProjectId" INTEGER,
-    "Description" TEXT
+    "Description" TEXT,
+    "OverlayUri" TEXT
 );
 CREATE TABLE "TblCategory" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
@@ -100,6 +102,16 @@ CREATE TABLE "TblTour" (
     "ProjectId" INTEGER NOT NULL,
     "Description" TEXT,
     "IsCircularCourse" INTEGER NOT NULL,
+    "TourData" TEXT,
+    "Color" TEXT,
+    "TourWidth" INTEGER NOT NULL,
+    "HeaderTextId" INTEGER REFERENCES "TblLanguage" ("Id"),
+    "DetailTextId" INTEGER REFERENCES "TblLanguage" ("Id"),
+    "LevelId" INTEGER REFERENCES "TblLevel" ("Id"),
+    "CategoryId" INTEGER REFERENCES "TblCategory" ("Id"),
+    "ImageMapVideoId" INTEGER REFERENCES "TblImage" ("Id"),
+    "TourIconPositionId" INTEGER,
+    "TourIconPositionTourId" INTEGER,
     "TblVideo360ContainerId" INTEGER REFERENCES "TblVideo360Container" ("Id")
 );
 CREATE TABLE "TblCoordinates" (
@@ -121,5 +133,9 @@ CREATE TABLE "TblTourSyncPoints" (
 CREATE TABLE "TblPoi" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
     "ProjectId" INTEGER NOT NULL,
-    "Description" TEXT
+    "Description" TEXT,
+    "Coordinates_Alt" REAL NOT NULL,
+    "Coordinates_Lat" REAL NOT NULL,
+    "Coordinates_Lon" REAL NOT NULL,
+    "ImageMapVideoId" INTEGER REFERENCES "TblImage" ("Id")
 );

@@ -48,6 +48,9 @@ namespace Database
             modelBuilder.Entity<TblTour>()
                 .HasMany(t => t.TblTourPoints).WithRequired().HasForeignKey(c => c.TourId);
 
+            modelBuilder.Entity<TblTour>()
+                .HasOptional(t => t.TourIconPosition).WithMany().HasForeignKey(t => new { t.TourIconPositionId, t.TourIconPositionTourId });
+
             modelBuilder.Entity<TblTourSyncPoints>().HasKey(s => new { s.Id, s.TourId });
             modelBuilder.Entity<TblTourSyncPoints>().Property(s => s.Id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
             modelBuilder.Entity<TblTour>()

@@ -14,6 +14,47 @@ namespace Database
 
         public bool IsCircularCourse { get; set; }
 
+        /// <summary>
+        /// The route as path markup ("F1 M lon,lat C ..."), in longitude/latitude.
+        /// </summary>
+        public string TourData { get; set; }
+
+        /// <summary>
+        /// The route's colour as "R,G,B".
+        /// </summary>
+        public string Color { get; set; }
+
+        public int TourWidth { get; set; }
+
+        public int? HeaderTextId { get; set; }
+
+        public virtual TblLanguage HeaderText { get; set; }
+
+        public int? DetailTextId { get; set; }
+
+        public virtual TblLanguage DetailText { get; set; }
+
+        public int? LevelId { get; set; }
+
+        public virtual TblLevel Level { get; set; }
+
+        public int? CategoryId { get; set; }
+
+        public virtual TblCategory Category { get; set; }
+
+        public int? ImageMapVideoId { get; set; }
+
+        public virtual TblImage ImageMapVideo { get; set; }
+
+        /// <summary>
+        /// The route point the tour's icon stands on.
+        /// </summary>
+        public int? TourIconPositionId { get; set; }
+
+        public int? TourIconPositionTourId { get; set; }
+
+        public virtual TblCoordinates TourIconPosition { get; set; }
+
         public int? TblVideo360ContainerId { get; set; }
 
         public virtual TblVideo360Container TblVideo360Container { get; set; }
@@ -36,6 +77,12 @@ namespace Database
         public int ProjectId { get; set; }
 
         public string Description { get; set; }
+
+        public ExVector Coordinates { get; set; } = new ExVector();
+
+        public int? ImageMapVideoId { get; set; }
+
+        public virtual TblImage ImageMapVideo { get; set; }
     }
 
     /// <summary>

@@ -15,6 +15,7 @@ namespace Microsoft.Maps.MapControl.WPF
         private const double TileSize = 256;
         private Location _center = new Location(0, 0);
         private double _zoomLevel = 1;
+        private LocationRect _pendingView;
 
         public Map()
         {
@@ -50,6 +51,8 @@ namespace Microsoft.Maps.MapControl.WPF
         /// </summary>
         public void SetView(LocationRect rect)
         {
+            // Before the control has its size the fit waits for it.
+            _pendingView = ActualWidth > 0 && ActualHeight > 0 ? null : rect;
             var northWest = ToWorld(new Location(rect.North, rect.West), 0);
             var southEast = ToWorld(new Location(rect.South, rect.East), 0);
             var width = Math.Max(southEast.X - northWest.X, 1e-9);
@@ -110,6 +113,10 @@ namespace Microsoft.Maps.MapControl.WPF
         protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
         {
             base.OnRenderSizeChanged(sizeInfo);
+            if (_pendingView != null)
+            {
+                SetView(_pendingView);
+            }
             OnViewChanged();
         }
 

@@ -1,5 +1,5 @@
 using System;
-using Norrelix.Log.Producer.Logging;
+using static Norrelix.Log.Producer.Logging;
 using Norrelix.Mvvm.ViewModel;
 using TALVEVO.TourManager.Classes.GpsImport;
 using Microsoft.Maps.MapControl.WPF;

@@ -16,8 +16,8 @@ using TALVEVO.TourManagerV3.TourEditor.VideoSync;
 using Microsoft.Maps.MapControl.WPF;
 using Database.Enums;
 using TALVEVO.TourManagerV3.Annotations;
-using Norrelix.Wpf.Toolkit.Converter;
 using Path = System.Windows.Shapes.Path;
+using MapHelper = TALVEVO.TourManager.Classes.MapHelper;
 
 namespace TALVEVO.TourManagerV3.UserControls
 {

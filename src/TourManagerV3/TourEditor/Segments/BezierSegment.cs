@@ -7,6 +7,7 @@ using System.Windows.Media;
 using TALVEVO.TourManagerV3.TourEditor.Enums;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
 using GeoCoordinates;
+using MapHelper = TALVEVO.TourManager.Classes.MapHelper;
 
 namespace TALVEVO.TourManagerV3.TourEditor.Segments
 {
@@ -129,11 +130,11 @@ namespace TALVEVO.TourManagerV3.TourEditor.Segments
         {
             FlattenedPoints.Clear();
 
-            // Stepping by 0.05 in floating point adds a small error each step, so the last value
-            // may fall just above 1 and the exact end point may not be sampled. Expect 20 or 21
-            // samples, not a fixed count.
-            for (double i = 0; i <= 1; i += 0.05) //means by default an arc is ~20 straights
+            // Counted in whole steps, so the 21 samples run from t = 0 to exactly t = 1 and the
+            // end point is always among them.
+            for (var step = 0; step <= 20; step++) //means by default an arc is 20 straights
             {
+                var i = step / 20.0;
                 Point startPoint = StartPoint;
                 Point controlPoint = ControlPoint1;
                 Point controlPoint1 = ControlPoint2;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using TALVEVO.TourManagerV3.TourEditor.Enums;
-using TALVEVO.TourManagerV3.TourEditor.Extensions;
+using static TALVEVO.TourManager.Classes.ViewPortLocationExt;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
 using TALVEVO.TourManagerV3.TourEditor.Segments;
 

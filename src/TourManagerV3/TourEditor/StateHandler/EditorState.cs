@@ -7,7 +7,7 @@ using Microsoft.Maps.MapControl.WPF;
 
 using System.Windows.Controls;
 using GeoCoordinates;
-using TALVEVO.TourManagerV3.TourEditor.Extensions;
+using static TALVEVO.TourManager.Classes.ViewPortLocationExt;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
 using TALVEVO.TourManagerV3.TourEditor.Segments;
 
@@ -402,14 +402,12 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
             {
                 // F1 selects the nonzero fill rule in path markup.
                 sb.Append("F1 ");
-                if (Segments.Count > 0)
-                {
-                    sb.AppendFormat("M {0} ", Segment.FormatPoint(scale, Segments[0].StartPoint, dx, dy));
-                }
+                // A route of only its start point keeps that point.
+                sb.AppendFormat("M {0} ", Segment.FormatPoint(scale, Segments.Count > 0 ? Segments[0].StartPoint : CurrentStartPoint, dx, dy));
             }
             foreach (var item in Segments)
             {
-                sb.Append(item.ToMarkup(scale: scale, dx: dx, dy: dy));
+                sb.Append(item.ToMarkup(scale: scale, shiftX: dx, shiftY: dy));
             }
             if (IsClosed)
             {

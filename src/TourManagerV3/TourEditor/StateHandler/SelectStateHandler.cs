@@ -5,10 +5,11 @@ using TALVEVO.TourManagerV3.TourEditor.Segments;
 using System.Windows;
 using System.Windows.Input;
 using TALVEVO.TourManagerV3.TourEditor.Enums;
-using TALVEVO.TourManagerV3.TourEditor.Extensions;
+using static TALVEVO.TourManager.Classes.ViewPortLocationExt;
 using GeoCoordinates;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
 using Microsoft.Maps.MapControl.WPF;
+using MapHelper = TALVEVO.TourManager.Classes.MapHelper;
 
 namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
 {
@@ -45,7 +46,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         {
             if (_currentDrag != null)
             {
-                this._selectedSegment.MoveDraggable(this._currentDrag, this._currentDrag.OriginalPosition);
+                this._selectedSegment.MoveDraggable(this._currentDrag, this._currentDrag.OriginalPosition, ModifierKeys.None);
                 this._selectedSegment.FinalizeChanges();
             }
             else if (_selectedPointIndex >= 0)

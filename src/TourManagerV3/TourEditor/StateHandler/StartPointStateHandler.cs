@@ -3,6 +3,7 @@
 using System.Windows.Input;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
 using TALVEVO.TourManagerV3.TourEditor.Enums;
+using static TALVEVO.TourManager.Classes.ViewPortLocationExt;
 #endregion
 
 namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
@@ -35,7 +36,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         {
             base.MouseDown(vpl, e);
             _previewActive = true;
-            _previewPoint = vpl.ViewPort;
+            _previewPoint = vpl.Location.ConvertToPoint();
             Redraw();
         }
 
@@ -43,7 +44,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         {
             base.MouseMove(vpl, e);
             _previewActive = true;
-            _previewPoint = vpl.ViewPort;
+            _previewPoint = vpl.Location.ConvertToPoint();
             Redraw();
             e.Handled = true;
         }
@@ -51,10 +52,10 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         public override void MouseUp(ViewPortLocation vpl, MouseEventArgs e)
         {
             base.MouseUp(vpl, e);
-            State.CurrentStartPoint = vpl.ViewPort;
+            State.CurrentStartPoint = vpl.Location.ConvertToPoint();
             // Start and end are set to the same point and location object, so the shape begins
             // with no segments and the next segment starts here.
-            State.CurrentEndPoint = vpl.ViewPort;
+            State.CurrentEndPoint = vpl.Location.ConvertToPoint();
             State.CurrentStartPointVpl = vpl;
             State.CurrentEndPointVpl = vpl;
             State.IsStarted = true;

@@ -8,7 +8,7 @@ using System.Windows.Input;
 using System.Windows.Media;
 using TALVEVO.TourManagerV3.Annotations;
 using TALVEVO.TourManagerV3.TourEditor.Enums;
-using TALVEVO.TourManagerV3.TourEditor.Extensions;
+using static TALVEVO.TourManager.Classes.ViewPortLocationExt;
 using GeoCoordinates;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
 
@@ -150,6 +150,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         public virtual void MouseMove(ViewPortLocation vpl, MouseEventArgs e)
         {
             State.LastMovePositionVpl = vpl;
+            State.LastMovePosition = vpl.Location.ConvertToPoint();
         }
 
         public virtual void Redraw()

@@ -6,6 +6,7 @@ using System.Windows.Controls;
 using Database;
 using GeoCoordinates;
 using TALVEVO.TourManagerV3.TourEditor.Helper;
+using MapHelper = TALVEVO.TourManager.Classes.MapHelper;
 
 namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
 {
