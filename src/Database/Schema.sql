@@ -92,6 +92,7 @@ CREATE TABLE "TblVideo" (
 );
 CREATE TABLE "TblVideo360Container" (
     "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER,
     "Title" TEXT,
     "Description" TEXT,
     "VideoLength" INTEGER NOT NULL,

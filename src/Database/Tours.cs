@@ -119,6 +119,8 @@ namespace Database
     {
         public int Id { get; set; }
 
+        public int? ProjectId { get; set; }
+
         public string Title { get; set; }
 
         public string Description { get; set; }

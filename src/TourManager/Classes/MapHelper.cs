@@ -71,7 +71,7 @@ namespace TALVEVO.TourManager.Classes
             strRequestUrl.Append(p.Y.ToString().Replace(',', '.')).Append(",");
             strRequestUrl.Append(p.X.ToString().Replace(',', '.'));
 
-            var strXmlResponse = GetXmlResponse("http://dev.virtualearth.net/REST/v1/Elevation/List?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
+            var strXmlResponse = GetXmlResponse(Settings.Default.ElevationServiceAddress + "?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
             if (string.IsNullOrEmpty(strXmlResponse))
             {
                 return double.NaN;
@@ -104,7 +104,7 @@ namespace TALVEVO.TourManager.Classes
             // Drops the trailing comma left by the loop, so an empty list would fail here.
             strRequestUrl.Remove(strRequestUrl.Length - 1, 1);
             var a =
-                $@"http://dev.virtualearth.net/REST/v1/Elevation/List?points={strRequestUrl}&key={
+                $@"{Settings.Default.ElevationServiceAddress}?points={strRequestUrl}&key={
                         BingMapsKey
                     }&output=xml";
             Log.LogInfo(string.Format("Loop Index: {0} von Point Index {1} bis Point Index {2} ", loopIndex, from, to));
@@ -142,7 +142,7 @@ namespace TALVEVO.TourManager.Classes
                     // point always flushes whatever remains.
                     if ((counter%50) == 49)
                     {
-                        var strXmlResponse = GetXmlResponse("http://dev.virtualearth.net/REST/v1/Elevation/List?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
+                        var strXmlResponse = GetXmlResponse(Settings.Default.ElevationServiceAddress + "?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
                         var doc = new XPathDocument(XmlImporter.ToStream(strXmlResponse));
                         var xPathNodeIterator = doc.CreateNavigator().Select("//*[name()='Elevations']/*[name()='int']");
                         while (xPathNodeIterator.MoveNext())
@@ -159,7 +159,7 @@ namespace TALVEVO.TourManager.Classes
                 }
                 else
                 {
-                    var strXmlResponse = GetXmlResponse("http://dev.virtualearth.net/REST/v1/Elevation/List?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
+                    var strXmlResponse = GetXmlResponse(Settings.Default.ElevationServiceAddress + "?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
                     var doc = new XPathDocument(XmlImporter.ToStream(strXmlResponse));
                     var xPathNodeIterator = doc.CreateNavigator().Select("//*[name()='Elevations']/*[name()='int']");
                     while (xPathNodeIterator.MoveNext())

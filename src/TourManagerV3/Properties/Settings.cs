@@ -30,5 +30,27 @@ namespace TALVEVO.TourManagerV3.Properties
             get { return (string)this[nameof(BingKey)]; }
             set { this[nameof(BingKey)] = value; }
         }
+
+        /// <summary>
+        /// The connection string of the Azure Blob Storage that holds the tour videos.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("UseDevelopmentStorage=true")]
+        public string MediaStorageConnectionString
+        {
+            get { return (string)this[nameof(MediaStorageConnectionString)]; }
+            set { this[nameof(MediaStorageConnectionString)] = value; }
+        }
+
+        /// <summary>
+        /// The address of the elevation service (Bing Maps REST, elevation list).
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("http://dev.virtualearth.net/REST/v1/Elevation/List")]
+        public string ElevationServiceAddress
+        {
+            get { return (string)this[nameof(ElevationServiceAddress)]; }
+            set { this[nameof(ElevationServiceAddress)] = value; }
+        }
     }
 }

@@ -35,6 +35,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
 
             Levels = Db.TblLevel.Where(x => x.ProjectId == project.Id).OrderBy(x => x.SortIndex).ToList();
             Categories = Db.TblCategories.Where(x => x.ProjectId == project.Id).OrderBy(x => x.SortIndex).ToList();
+            Videos = Db.Set<TblVideo360Container>().Where(x => x.ProjectId == project.Id).OrderBy(x => x.Title).ToList();
 
             TourEditor = new VmTourEditor(null)
             {
@@ -58,6 +59,21 @@ namespace TALVEVO.TourManagerV3.ViewModel
         public IList<TblLevel> Levels { get; }
 
         public IList<TblCategory> Categories { get; }
+
+        public IList<TblVideo360Container> Videos { get; }
+
+        /// <summary>
+        /// The tour's 360° video.
+        /// </summary>
+        public TblVideo360Container Video
+        {
+            get { return Tour.TblVideo360Container; }
+            set
+            {
+                Tour.TblVideo360Container = value;
+                OnPropertyChanged();
+            }
+        }
 
         public TblLevel Level
         {

@@ -135,6 +135,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
 
         public VmCommand Delete { get; private set; }
 
+        public VmCommand VideoSync { get; private set; }
+
         protected override void InitializeCommands()
         {
             // A new route starts from an empty editor state with its start point.
@@ -146,6 +148,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
             Draw = new VmCommand(Resources.RadioButtonDrawCubicBezier, () => SetHandler(new DrawStateHandler()), IsRouteStarted);
             Select = new VmCommand(Resources.RadioButtonSelect, () => SetHandler(new SelectStateHandler()));
             Delete = new VmCommand(Resources.RadioButtonDelete, () => SetHandler(new DeleteStateHandler()));
+            // Sync points are stored for the saved tour, so only a saved tour with a route syncs.
+            VideoSync = new VmCommand(Resources.RadioButtonVideoSync, () => SetHandler(new VideoSyncStateHandler()), () => TourId > 0 && IsRouteStarted());
         }
 
         private bool IsRouteStarted()

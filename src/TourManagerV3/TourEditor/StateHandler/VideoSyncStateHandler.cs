@@ -14,6 +14,7 @@ using TALVEVO.TourManagerV3.TourEditor.Helper;
 using TALVEVO.TourManagerV3.TourEditor.Segments;
 using TALVEVO.TourManagerV3.TourEditor.VideoSync;
 using Point = System.Windows.Point;
+using MapHelper = TALVEVO.TourManager.Classes.MapHelper;
 
 namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
 {
@@ -89,13 +90,16 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
 
             _pointSelected = false;
             _syncPointSelected = false;
+            // A press starts a new drag: nothing is moved until the mouse moves.
+            MovedPoint = null;
+            MovedSyncPoint = null;
 
             var currentPos = new Point(vpl.Location.Longitude, vpl.Location.Latitude);
 
-            // The hit test is in longitude/latitude, so the 0.00001 tolerance covers fewer pixels
-            // when zoomed out. When the marker is hit, it wins over a sync point under it, because
-            // sync points are only tested when the marker is missed.
-            if (GeometryHelper.PointDistance(ref currentPos, ref this._currentPoint) < 0.00001)
+            // The hit test is in viewport pixels, so the marker and the sync points can be hit at
+            // any zoom. When the marker is hit, it wins over a sync point under it, because sync
+            // points are only tested when the marker is missed.
+            if (IsHit(vpl, this._currentPoint))
             {
                 double distance;
                 // Keeps the time key nearest the marker; the release stores or deletes the fix
@@ -109,7 +113,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 double distance;
                 this.CurrentSyncPoint = GetClosestSyncPoint(currentPos, this.SyncPoints, out distance);
                 Console.WriteLine($"CurrentSyncPointId: {CurrentSyncPoint.Id}");
-                if (distance < 0.00001)
+                if (IsHit(vpl, CurrentSyncPoint.SyncPoint))
                 {
                     this._syncPointSelected = true;
                 }
@@ -170,6 +174,16 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
             this.Redraw();
 
 
+        }
+
+        /// <summary>
+        /// Whether the press lies within the marker's radius (about 8 pixels) of a route position.
+        /// </summary>
+        private static bool IsHit(ViewPortLocation vpl, Point lonLat)
+        {
+            var position = vpl.ViewPort;
+            var target = MapHelper.LocationPointToViewportPoint(lonLat);
+            return GeometryHelper.PointDistance(ref position, ref target) < 8;
         }
 
         private void MoveSyncPoint(Point point)

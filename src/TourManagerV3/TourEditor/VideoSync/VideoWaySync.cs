@@ -11,8 +11,9 @@ using MapHelper = TALVEVO.TourManager.Classes.MapHelper;
 namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
 {
     /// <summary>
-    /// Maps each second of the video to a point on the route; sync points pin given seconds to
-    /// given positions and the points between two sync points are spread evenly along the route.
+    /// Maps each time index of the video (a tenth of a second, as the player counts) to a point on
+    /// the route; sync points pin given times to given positions and the points between two sync
+    /// points are spread evenly along the route.
     /// </summary>
     public class VideoWaySync
     {
@@ -37,10 +38,10 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                 var tour = ctx.TblTours.FirstOrDefault(t => t.Id == tourId);
                 if (tour != null)
                 {
-                    // A video of length n yields n + 1 time points (seconds 0 to n); a zero or
-                    // negative length still gives 2, so the start and end points never share the
+                    // A video of length n yields n + 1 time points (0 to n); no video, or a zero or
+                    // negative length, still gives 2, so the start and end points never share the
                     // same Id.
-                    timePointsCount = tour.TblVideo360Container.VideoLength > 0 ? tour.TblVideo360Container.VideoLength + 1 : 2;
+                    timePointsCount = tour.TblVideo360Container?.VideoLength > 0 ? tour.TblVideo360Container.VideoLength + 1 : 2;
                     syncPointsFromDb = tour.TblTourSyncPoints.ToList();
                 }
                 else
@@ -49,8 +50,8 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
             _currentTourId = tourId;
             TimePointsCount = timePointsCount;
             OriginalGraph = originalWay;
-            // The first and last route points are always pinned to second 0 and to the last
-            // second, so every stored sync point lies between two pinned ends.
+            // The first and last route points are always pinned to time 0 and to the last time,
+            // so every stored sync point lies between two pinned ends.
             var startPoint = new VideoSyncPoint { Id = 0, SyncPoint = OriginalGraph.First() };
             var endPoint = new VideoSyncPoint { Id = (TimePointsCount - 1), SyncPoint = OriginalGraph.Last() };
             VideoSyncPoints = new List<VideoSyncPoint>();
@@ -75,6 +76,17 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
 
         public Dictionary<long, Point> PointTimeData = new Dictionary<long, Point>();
         private readonly bool _showSave = true;
+
+        /// <summary>
+        /// Asked after each recalculation whether the route points are exported to the database
+        /// now; by default the user is asked.
+        /// </summary>
+        public Func<bool> ConfirmExport { get; set; } = AskToExport;
+
+        private static bool AskToExport()
+        {
+            return MessageBox.Show("Sollen die Daten gleich in die Datenbank exportiert werden?", "Frage", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes;
+        }
 
         
         private void CalculateData()
@@ -107,14 +119,14 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                             break;
                     }
                     //merken/setzen der Punkte für den aktuellen Segment
-                    var pointCount = endPoint.Id - startPoint.Id - 1;
+                    var pointCount = endPoint.Id - startPoint.Id;
                     var points = UniformPoints(segment, pointCount);
                     int pointCountMerk = 0;
                     foreach (var point in points)
                     {
-                        // Dictionary.Add throws if two segments produce the same second, so the
-                        // number of returned points must not reach past the next sync point's Id.
-                        PointTimeData.Add(startPoint.Id + pointCountMerk, point);
+                        // Both ends of the segment get their time: the end is the next segment's
+                        // start again, at the same position.
+                        PointTimeData[startPoint.Id + pointCountMerk] = point;
                         pointCountMerk++;
                     }
 
@@ -126,7 +138,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
             // question.
             if (_showSave)
             {
-                if (MessageBox.Show("Sollen die Daten gleich in die Datenbank exportiert werden?", "Frage", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (ConfirmExport())
                 {
                     SavePoints2Db();
                 }
@@ -153,7 +165,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                         if (i % 10 == 0)
                         {
                             //Selbst HGT Data abfragen
-                            lastAlt = MapHelper.GetAlt(vsp.Value);//Point.Y = Longitude
+                            lastAlt = MapHelper.GetAlt(vsp.Value);//Point.Y = Latitude
                         }
                         TblCoordinates coord = new TblCoordinates
                         {
@@ -161,8 +173,8 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                             Vector = new Exchange.Export.ExVector
                             {
                                 Alt = lastAlt,
-                                Lon = vsp.Value.Y,
-                                Lat = vsp.Value.X
+                                Lon = vsp.Value.X,
+                                Lat = vsp.Value.Y
                             }
                         };
                         debugString += "TblTourPoints " + i + ":  Lat => " + coord.Vector.Lat + " Lon => " + coord.Vector.Lon + " Alt => " + coord.Vector.Alt + Environment.NewLine;
@@ -170,6 +182,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                         tour.TblTourPoints.Add(coord);
                         i++;
                     }
+                    ctx.SaveChanges();
                 }
                 catch (Exception e)
                 {
@@ -192,60 +205,43 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
 
         
         /// <summary>
-        /// Gleichmäßig zwischen den Punkten verteilen
+        /// Gleichmäßig zwischen den Punkten verteilen: intervals + 1 points along the route, the
+        /// first at its start and the last at its end, equally far apart along the route.
         /// </summary>
         /// <param name="startEndPoints"></param>
-        /// <param name="maxPoints"></param>
+        /// <param name="intervals"></param>
         /// <returns></returns>
-        private List<Point> UniformPoints(List<Point> startEndPoints, long maxPoints)
+        private List<Point> UniformPoints(List<Point> startEndPoints, long intervals)
         {
-            Point? last = null;
-            double distance = 0;
             List<Point> points = new List<Point>();
-            foreach (Point point in startEndPoints)
+            if (startEndPoints.Count == 0)
             {
-                if (!last.HasValue)
-                {
-                    last = point;
-                }
-                else
-                {
-                    distance += calcDistance(last.Value, point);
-                    last = point;
-                }
+                return points;
             }
-            last = null;
-            
-            double mindistance = distance / maxPoints;
-            foreach (Point point in startEndPoints)
+            double distance = 0;
+            for (int i = 1; i < startEndPoints.Count; i++)
             {
-                if (!last.HasValue)
+                distance += calcDistance(startEndPoints[i - 1], startEndPoints[i]);
+            }
+
+            int piece = 1;
+            double pieceStart = 0;
+            for (long k = 0; k <= intervals; k++)
+            {
+                double target = intervals == 0 ? 0 : distance * k / intervals;
+                // Moves on to the route piece that holds this distance from the start.
+                while (piece < startEndPoints.Count - 1 && pieceStart + calcDistance(startEndPoints[piece - 1], startEndPoints[piece]) < target)
                 {
-                    last = point;
-                    points.Add((Point)last);
+                    pieceStart += calcDistance(startEndPoints[piece - 1], startEndPoints[piece]);
+                    piece++;
+                }
+                if (startEndPoints.Count == 1 || target <= pieceStart)
+                {
+                    points.Add(startEndPoints[Math.Max(piece - 1, 0)]);
                 }
                 else
                 {
-                    double segmentDistance = calcDistance(last.Value, point);
-                    int numberPoints = 1;
-
-                    // numberPoints is always 1, so these two lines leave both values unchanged.
-                    distance *= numberPoints;
-                    segmentDistance *= numberPoints;
-
-                    // Share of maxPoints that belongs to this piece of the route by length: with
-                    // 10 points, a total of 2.0 and a piece of 0.5, this gives 2.5, so 2 points
-                    // are placed.
-                    double maxAdditionalPoints = (maxPoints / distance) * segmentDistance;
-
-
-                    for (int j = 1; j <= maxAdditionalPoints; j++)
-                    {
-                        // Steps are measured from the last placed point in the direction of the
-                        // next route point, so the spacing carries on across corners of the route.
-                        points.Add(CalculatePoint(last.Value, point, mindistance * j));
-                    }
-                    last = points.Last();
+                    points.Add(CalculatePoint(startEndPoints[piece - 1], startEndPoints[piece], target - pieceStart));
                 }
             }
             return points;
@@ -336,6 +332,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                         var tourSyncPoint = tour.TblTourSyncPoints.FirstOrDefault(e => e.TimeId == pointTimeId);
                         if (tourSyncPoint != null)
                             tour.TblTourSyncPoints.Remove(tourSyncPoint);
+                        ctx.SaveChanges();
                     }
                 }
                 return false;
@@ -369,6 +366,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                 {
                     var tour = ctx.TblTours.FirstOrDefault(t => t.Id == _currentTourId);
                     tour.TblTourSyncPoints.Add(new TblTourSyncPoints {Latitude = newPoint.SyncPoint.X, Longitude = newPoint.SyncPoint.Y, TimeId = (int)newPoint.Id });
+                    ctx.SaveChanges();
                 }
             }
             else
@@ -377,6 +375,17 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                 // its Id.
                 existingTimePoint.SyncPoint = new Point(newGoeCoordinate.X, newGoeCoordinate.Y);
                 CalculateData();
+                using (TalvevoDb ctx = new TalvevoDb())
+                {
+                    var tour = ctx.TblTours.FirstOrDefault(t => t.Id == _currentTourId);
+                    var tourSyncPoint = tour.TblTourSyncPoints.FirstOrDefault(e => e.TimeId == pointTimeId);
+                    if (tourSyncPoint != null)
+                    {
+                        tourSyncPoint.Latitude = newGoeCoordinate.X;
+                        tourSyncPoint.Longitude = newGoeCoordinate.Y;
+                        ctx.SaveChanges();
+                    }
+                }
             }
 
             return true;
@@ -384,6 +393,9 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
 
         public void DeleteFixPoint(long pointTimeId, bool skipRecalculation = false)
         {
+            // The route's start and end stay pinned to the first and last time.
+            if (pointTimeId == 0 || pointTimeId == TimePointsCount - 1)
+                return;
             VideoSyncPoint existingTimePoint = VideoSyncPoints.FirstOrDefault(x => x.Id == pointTimeId);
             if (existingTimePoint != null)
             {
@@ -400,6 +412,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                 var tourSyncPoint = tour.TblTourSyncPoints.FirstOrDefault(e => e.TimeId == pointTimeId);
                 if (tourSyncPoint != null)
                     tour.TblTourSyncPoints.Remove(tourSyncPoint);
+                ctx.SaveChanges();
             }
 
             // VideoSyncPoints.Remove with null just returns false, so an unknown Id only removes

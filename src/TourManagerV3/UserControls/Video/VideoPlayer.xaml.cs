@@ -20,7 +20,7 @@ namespace TALVEVO.TourManagerV3.UserControls.Video
 {
   public partial class VideoPlayer : UserControl, INotifyPropertyChanged
   {
-    public AzureMedia AzureMediaHelper { get; set; } = new AzureMedia();
+    public AzureMedia AzureMediaHelper { get; set; } = new AzureMedia(Settings.Default.MediaStorageConnectionString);
 
     #region DependencyProperty CurrentTourId
     /// <summary>
