@@ -138,5 +138,29 @@ CREATE TABLE "TblPoi" (
     "Coordinates_Alt" REAL NOT NULL,
     "Coordinates_Lat" REAL NOT NULL,
     "Coordinates_Lon" REAL NOT NULL,
-    "ImageMapVideoId" INTEGER REFERENCES "TblImage" ("Id")
+    "ImageMapVideoId" INTEGER REFERENCES "TblImage" ("Id"),
+    "HeaderTextId" INTEGER REFERENCES "TblLanguage" ("Id"),
+    "DetailTextId" INTEGER REFERENCES "TblLanguage" ("Id"),
+    "LevelId" INTEGER REFERENCES "TblLevel" ("Id"),
+    "ContentId" INTEGER REFERENCES "TblContent" ("Id"),
+    "JumpToTourActionId" INTEGER REFERENCES "TblJumpToTourActionSet" ("Id")
+);
+CREATE TABLE "TblAudio" (
+    "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ProjectId" INTEGER,
+    "Description" TEXT
+);
+CREATE TABLE "TblContent" (
+    "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "ImageId" INTEGER REFERENCES "TblImage" ("Id"),
+    "VideoId" INTEGER REFERENCES "TblVideo360Container" ("Id"),
+    "AudioId" INTEGER REFERENCES "TblAudio" ("Id"),
+    "Link" TEXT,
+    "AutoPlay" INTEGER NOT NULL
+);
+CREATE TABLE "TblJumpToTourActionSet" (
+    "Id" INTEGER PRIMARY KEY AUTOINCREMENT,
+    "TourId" INTEGER REFERENCES "TblTour" ("Id"),
+    "Millisecond" INTEGER NOT NULL,
+    "ZoomLevel" REAL NOT NULL
 );

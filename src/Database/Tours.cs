@@ -83,6 +83,75 @@ namespace Database
         public int? ImageMapVideoId { get; set; }
 
         public virtual TblImage ImageMapVideo { get; set; }
+
+        public int? HeaderTextId { get; set; }
+
+        public virtual TblLanguage HeaderText { get; set; }
+
+        public int? DetailTextId { get; set; }
+
+        public virtual TblLanguage DetailText { get; set; }
+
+        public int? LevelId { get; set; }
+
+        public virtual TblLevel Level { get; set; }
+
+        public int? ContentId { get; set; }
+
+        public virtual TblContent Content { get; set; }
+
+        public int? JumpToTourActionId { get; set; }
+
+        public virtual TblJumpToTourActionSet JumpToTourAction { get; set; }
+    }
+
+    /// <summary>
+    /// What a POI shows: an image, a video, an audio and a link.
+    /// </summary>
+    public class TblContent
+    {
+        public int Id { get; set; }
+
+        public int? ImageId { get; set; }
+
+        public virtual TblImage Image { get; set; }
+
+        public int? VideoId { get; set; }
+
+        public virtual TblVideo360Container Video { get; set; }
+
+        public int? AudioId { get; set; }
+
+        public virtual TblAudio Audio { get; set; }
+
+        public string Link { get; set; }
+
+        public bool AutoPlay { get; set; }
+    }
+
+    public class TblAudio
+    {
+        public int Id { get; set; }
+
+        public int? ProjectId { get; set; }
+
+        public string Description { get; set; }
+    }
+
+    /// <summary>
+    /// Jumps from a POI into a tour: at the tour's millisecond, with the map at the zoom level.
+    /// </summary>
+    public class TblJumpToTourActionSet
+    {
+        public int Id { get; set; }
+
+        public int? TourId { get; set; }
+
+        public virtual TblTour Tour { get; set; }
+
+        public int Millisecond { get; set; }
+
+        public double ZoomLevel { get; set; }
     }
 
     /// <summary>

@@ -265,7 +265,13 @@ namespace TALVEVO.TourManagerV3.UserControls
                 var myPoiImage = new Image { Source = src, Width = src.Width, Height = src.Height };
                 var location = new Location(ViewModel.Poi.Coordinates.Lat, ViewModel.Poi.Coordinates.Lon);
                 _currentPoi.AddChild(myPoiImage, location, PositionOrigin.BottomCenter);
-                TheMap.Children.Add(_currentPoi);
+                // The editor state holds the POI, so that the select handler can move it; the map
+                // shows it from there.
+                _editorState.Poi = _currentPoi;
+                _editorState.PoiImage = myPoiImage;
+                _editorState.PoiLocation = location;
+                _currentPoi = null;
+                ViewModel.CurrentStateHandler?.Redraw();
 
             }
 
@@ -350,6 +356,11 @@ namespace TALVEVO.TourManagerV3.UserControls
         private void CurrentStateHandlerOnChangesCompleted(object sender, EventArgs eventArgs)
         {
             ViewModel.TourData = ViewModel.CurrentStateHandler.EditorState.SavePathMarkupData(1d, false);
+            // A POI moved on the map takes its new position.
+            if (ViewModel.Poi != null && _editorState.PoiLocation != null)
+            {
+                ViewModel.SetPoiPosition(_editorState.PoiLocation.Latitude, _editorState.PoiLocation.Longitude);
+            }
         }
 
         /// <summary>

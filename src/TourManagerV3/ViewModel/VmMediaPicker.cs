@@ -67,19 +67,27 @@ namespace TALVEVO.TourManagerV3.ViewModel
         public override Task InitializeViewModel()
         {
             var projectId = _tma.CurrentProjectId;
-            var type = Args.LimitToContentType;
-            switch (type)
+            switch (Args.LimitToContentType)
             {
                 case EnumContentTypes.Image:
-                    Items = Args.Db.Set<TblImage>().Where(x => x.ProjectId == projectId).ToList()
-                        .Select(x => new MediaPickerItem { Media = x, Description = x.Description, ContentType = type }).ToList();
+                    Items = ToItems(Args.Db.Set<TblImage>().Where(x => x.ProjectId == projectId).ToList(), x => x.Description);
                     break;
                 case EnumContentTypes.Overlay:
-                    Items = Args.Db.Set<TblOverlay>().Where(x => x.ProjectId == projectId).ToList()
-                        .Select(x => new MediaPickerItem { Media = x, Description = x.Description, ContentType = type }).ToList();
+                    Items = ToItems(Args.Db.Set<TblOverlay>().Where(x => x.ProjectId == projectId).ToList(), x => x.Description);
+                    break;
+                case EnumContentTypes.Video360:
+                    Items = ToItems(Args.Db.Set<TblVideo360Container>().Where(x => x.ProjectId == projectId).ToList(), x => x.Title);
+                    break;
+                case EnumContentTypes.AudioPoiAzure:
+                    Items = ToItems(Args.Db.Set<TblAudio>().Where(x => x.ProjectId == projectId).ToList(), x => x.Description);
                     break;
             }
             return Task.CompletedTask;
+        }
+
+        private IList<MediaPickerItem> ToItems<T>(IEnumerable<T> media, System.Func<T, string> description)
+        {
+            return media.Select(x => new MediaPickerItem { Media = x, Description = description(x), ContentType = Args.LimitToContentType }).ToList();
         }
 
         protected override void InitializeCommands()

@@ -164,6 +164,13 @@ namespace TALVEVO.TourManagerV3.ViewModel
         private void LoadRoute()
         {
             _resetAction?.Invoke();
+            if (Poi != null)
+            {
+                // A POI opens for selecting, so it can be moved; the view places it.
+                SetHandler(new SelectStateHandler());
+                OnPropertyChanged(nameof(Poi));
+                return;
+            }
             if (string.IsNullOrEmpty(TourData))
             {
                 SetHandler(new StartPointStateHandler());
@@ -175,6 +182,16 @@ namespace TALVEVO.TourManagerV3.ViewModel
             CurrentStateHandler.EditorState.LoadPathMarkupData(TourData, RouteColor, RouteWidth);
             CurrentStateHandler.Redraw();
             IsMarkupLoaded = true;
+        }
+
+        /// <summary>
+        /// Takes the POI's position after it was moved on the map.
+        /// </summary>
+        public void SetPoiPosition(double latitude, double longitude)
+        {
+            Poi.Coordinates.Lat = latitude;
+            Poi.Coordinates.Lon = longitude;
+            OnPropertyChanged("PoiPosition");
         }
 
         /// <summary>

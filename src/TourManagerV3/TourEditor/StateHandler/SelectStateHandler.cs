@@ -140,6 +140,8 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
             else if (_poiSelected)
             {
                 this._poiSelected = false;
+                // The POI's new position is handed on like a change of the route.
+                OnChangesCompleted();
             }
         }
 
