@@ -52,5 +52,27 @@ namespace TALVEVO.TourManagerV3.Properties
             get { return (string)this[nameof(ElevationServiceAddress)]; }
             set { this[nameof(ElevationServiceAddress)] = value; }
         }
+
+        /// <summary>
+        /// The web player's CDN purge endpoint.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string CdnPurgeAddress
+        {
+            get { return (string)this[nameof(CdnPurgeAddress)]; }
+            set { this[nameof(CdnPurgeAddress)] = value; }
+        }
+
+        /// <summary>
+        /// The web player API's cache endpoint.
+        /// </summary>
+        [UserScopedSetting]
+        [DefaultSettingValue("")]
+        public string ApiCacheAddress
+        {
+            get { return (string)this[nameof(ApiCacheAddress)]; }
+            set { this[nameof(ApiCacheAddress)] = value; }
+        }
     }
 }

@@ -139,6 +139,14 @@ namespace Norrelix.Mvvm.ViewModel
             });
         }
 
+        /// <summary>
+        /// Asks the view for a folder; null when the user cancelled or no view listens.
+        /// </summary>
+        protected async Task<string> OnPickFolderAsync()
+        {
+            return PickFolderAsync == null ? null : await PickFolderAsync(this, EventArgs.Empty);
+        }
+
         protected Task OnNavigateBack()
         {
             return Navigator.NavigateBack();
