@@ -4,7 +4,7 @@ using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using Norrelix.Log.Producer.Logging;
+using static Norrelix.Log.Producer.Logging;
 using Norrelix.Mvvm.ViewModel;
 using Database;
 using Exchange.Export;

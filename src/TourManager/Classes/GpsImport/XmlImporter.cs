@@ -107,8 +107,8 @@ namespace TALVEVO.TourManager.Classes.GpsImport
         }
 
         /// <summary>
-        /// Haversine central angle times an ellipsoid radius at lat1, with 6378135 m equatorial and
-        /// 6356750 m polar semi-axes. One degree of longitude at the equator is about 111 km.
+        /// Haversine central angle times the ellipsoid's geocentric radius at lat1, with 6378135 m
+        /// equatorial and 6356750 m polar semi-axes. One degree at the equator is about 111 km.
         /// </summary>
         public static double GetDistanceBetweenPoints(double lat1, double long1, double lat2, double long2)
         {
@@ -119,7 +119,7 @@ namespace TALVEVO.TourManager.Classes.GpsImport
             double c = 2 * Math.Atan2(Math.Sqrt(a), Math.Sqrt(1 - a));
             double R = 6378135; // meters
             {
-                var term1 = Math.Pow((R * (6356750) * Math.Cos((lat1 / 180) * Math.PI)), 2);
+                var term1 = Math.Pow(R * R * Math.Cos((lat1 / 180) * Math.PI), 2) + Math.Pow(6356750d * 6356750 * Math.Sin((lat1 / 180) * Math.PI), 2);
                 var term2 = Math.Pow(R * Math.Cos((lat1 / 180) * Math.PI), 2) + Math.Pow((6356750 * Math.Sin((lat1 / 180) * Math.PI)), 2);
                 var num = term1 / term2;
                 num = Math.Sqrt(num);

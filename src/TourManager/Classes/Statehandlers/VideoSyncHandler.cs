@@ -4,7 +4,6 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Input;
 using TALVEVO.TourManager.Controls.MapEditor;
-using GpsTourManagerV3.Models;
 using Microsoft.Maps.MapControl.WPF;
 
 namespace TALVEVO.TourManager.Classes.Statehandlers
@@ -172,7 +171,7 @@ namespace TALVEVO.TourManager.Classes.Statehandlers
             {
                 if (MovedPoint != null)
                 {
-                    videoWaySyncObject.AddNewFixPoint(MovedStartTimePointPair.Key, MovedPoint.Value);
+                    videoWaySyncObject.AddNewFixPoint(MovedStartTimePointPair.Key, MovedPoint.Value, false);
                     timePointData = videoWaySyncObject.PointTimeData;
                     SyncPoints = videoWaySyncObject.VideoSyncPoints;
                 }

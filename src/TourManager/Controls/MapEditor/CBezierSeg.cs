@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TALVEVO.TourManager.Classes;
+using DraggableObject = TALVEVO.TourManagerV3.TourEditor.Segments.DraggableObject;
 
 namespace TALVEVO.TourManager.Controls.MapEditor
 {
@@ -225,9 +226,9 @@ namespace TALVEVO.TourManager.Controls.MapEditor
         /// </summary>
         public override DraggableObject GetDraggable(Point at)
         {
-            var a = _controlPoint1.LocationPointToViewportPoint();
-            var b = _controlPoint2.LocationPointToViewportPoint();
-            var d = at.LocationPointToViewportPoint();
+            var a = MapHelper.LocationPointToViewportPoint(_controlPoint1);
+            var b = MapHelper.LocationPointToViewportPoint(_controlPoint2);
+            var d = MapHelper.LocationPointToViewportPoint(at);
 
             var d_a = GeometryHelper.PointDistance(ref a, ref d);
             var d_b = GeometryHelper.PointDistance(ref b, ref d);

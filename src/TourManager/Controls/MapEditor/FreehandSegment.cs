@@ -5,6 +5,7 @@ using System.Windows.Media;
 using System.Windows.Controls;
 using System.Windows.Input;
 using TALVEVO.TourManager.Classes;
+using DraggableObject = TALVEVO.TourManagerV3.TourEditor.Segments.DraggableObject;
 
 namespace TALVEVO.TourManager.Controls.MapEditor
 {

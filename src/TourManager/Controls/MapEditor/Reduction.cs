@@ -40,6 +40,9 @@ namespace TALVEVO.TourManager.Controls.MapEditor
             {
                 lastPoint--;
             }
+            // The last distinct vertex of a closed ring ends its base line, so it is kept too.
+            if (lastPoint != Points.Count - 1)
+                pointIndexsToKeep.Add(lastPoint);
 
             if (recursive)
             {
