@@ -110,7 +110,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
 
         private TblLanguage NewText(string key)
         {
-            return new TblLanguage { ContentType = EnumLanguageContentType.Label, ProjectId = Poi?.ProjectId ?? _tma.CurrentProjectId, Description = key };
+            return new TblLanguage { ContentType = EnumLanguageContentType.Label, ProjectId = Poi.ProjectId, Description = key };
         }
 
         protected override void InitializeInputs()

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using Database;
 using Norrelix.Mvvm.ViewModel;
 using TALVEVO.TourManagerV3.Properties;
