@@ -39,7 +39,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf
         private bool _confirmed;
         /// <summary>
         /// Cancels every close that is not confirmed, asks the view model, and if it agrees closes
-        /// again with the flag set so this handler lets that second close through.
+        /// again, once this Closing event has returned, with the flag set so this handler lets that
+        /// second close through.
         /// </summary>
         private async Task MainWindowOnClosing(object sender, CancelEventArgs cancelEventArgs)
         {
@@ -58,6 +59,9 @@ namespace Norrelix.Mvvm.Platforms.Wpf
                 var shouldClose = await viewModel.ShouldCloseAsync();
                 if (shouldClose)
                 {
+                    // WPF refuses Close() while the window is still inside its Closing event, so the
+                    // second close waits until this event has returned.
+                    await Task.Yield();
                     _confirmed = true;
                     MainWindow.Close();
                     // Reset right after the synchronous Close so later close attempts are asked
@@ -191,6 +195,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf
                 var shouldClose = await viewModel.ShouldCloseAsync();
                 if (shouldClose)
                 {
+                    // Closed again only after this Closing event has returned (see MainWindowOnClosing).
+                    await Task.Yield();
                     _confirmed = true;
                     // A window is closed only when it is on top of the stack, so windows below an
                     // open child cannot be closed this way.
