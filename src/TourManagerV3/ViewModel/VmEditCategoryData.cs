@@ -299,6 +299,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
             var image = (TblImage)pickedElement;
 
             Category.Image = image;
+            // The entity raises no change, so the image's name is shown through the category.
+            OnPropertyChanged(nameof(Category));
         }
 
     }

@@ -315,6 +315,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
             var overlay = (TblOverlay)pickedElement;
             LevelLocal.Overlay = overlay;
             LevelLocal.OverlayId = overlay.Id;
+            // The entity raises no change, so the overlay's name is shown through the level.
+            OnPropertyChanged(nameof(LevelLocal));
         }
     }
 }

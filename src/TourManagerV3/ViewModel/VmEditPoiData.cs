@@ -138,6 +138,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
                     {
                         Poi.ImageMapVideo = (TblImage)image;
                         OnPropertyChanged(nameof(Poi));
+                        // The map editor shows the POI with its image.
+                        TourEditor.Poi = Poi;
                     }
                 }
             }));

@@ -241,9 +241,9 @@ namespace TALVEVO.TourManagerV3.UserControls.Video
     public VideoPlayer()
     {
       InitializeComponent();
-      // Queued rather than called, so it runs after construction and starts the control in the
-      // NoTourSelected state.
-      Dispatcher.CurrentDispatcher.InvokeAsync(() => SetCurrentTour());
+      // Queued rather than called, so it runs after construction: it starts the control on the
+      // bound tour, whether the binding came before it or not, or in the NoTourSelected state.
+      Dispatcher.CurrentDispatcher.InvokeAsync(() => SetCurrentTour(CurrentTourId));
       // The timer copies the playback position into the slider, the time text and CurrentTimeIndex
       // about every 80 ms while video is loaded.
       _timer = new DispatcherTimer {Interval = TimeSpan.FromMilliseconds(80)};
