@@ -1,10 +1,12 @@
 // Stand-in for the Bing Maps WPF control (no registry serves it): a panel that projects locations
-// with Web Mercator from a centre and a zoom level and places its layers and shapes with it.
-// No map tiles are drawn.
+// with Web Mercator from a centre and a zoom level and places its layers and shapes with it. A
+// left-button drag that the map's other handlers leave unhandled pans it, the mouse wheel zooms
+// around the cursor. No map tiles are drawn.
 using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 
@@ -13,9 +15,12 @@ namespace Microsoft.Maps.MapControl.WPF
     public class Map : Panel
     {
         private const double TileSize = 256;
+        private const double MinZoomLevel = 1;
+        private const double MaxZoomLevel = 21;
         private Location _center = new Location(0, 0);
         private double _zoomLevel = 1;
         private LocationRect _pendingView;
+        private Point? _lastMousePosition;
 
         public Map()
         {
@@ -58,7 +63,7 @@ namespace Microsoft.Maps.MapControl.WPF
             var width = Math.Max(southEast.X - northWest.X, 1e-9);
             var height = Math.Max(southEast.Y - northWest.Y, 1e-9);
             var scale = Math.Min(Math.Max(ActualWidth, 1) / width, Math.Max(ActualHeight, 1) / height);
-            _zoomLevel = Math.Max(1, Math.Min(21, Math.Log(scale, 2)));
+            _zoomLevel = Math.Max(MinZoomLevel, Math.Min(MaxZoomLevel, Math.Log(scale, 2)));
             _center = FromWorld(new Point((northWest.X + southEast.X) / 2, (northWest.Y + southEast.Y) / 2), 0);
             OnViewChanged();
         }
@@ -94,6 +99,40 @@ namespace Microsoft.Maps.MapControl.WPF
             var longitude = point.X / size * 360 - 180;
             var latitude = 90 - 360 * Math.Atan(Math.Exp((point.Y / size - 0.5) * 2 * Math.PI)) / Math.PI;
             return new Location(latitude, longitude);
+        }
+
+        protected override void OnInitialized(EventArgs e)
+        {
+            base.OnInitialized(e);
+            // Added after the handlers that the map's XAML attaches, so a drag pans only where
+            // they left the move unhandled.
+            AddHandler(MouseMoveEvent, new MouseEventHandler(PanOnMouseMove), true);
+        }
+
+        private void PanOnMouseMove(object sender, MouseEventArgs e)
+        {
+            var position = e.GetPosition(this);
+            if (!e.Handled && e.LeftButton == MouseButtonState.Pressed && _lastMousePosition.HasValue)
+            {
+                // The location that was under the cursor follows it.
+                var center = ToWorld(_center, _zoomLevel);
+                Center = FromWorld(new Point(center.X - position.X + _lastMousePosition.Value.X, center.Y - position.Y + _lastMousePosition.Value.Y), _zoomLevel);
+            }
+            _lastMousePosition = position;
+        }
+
+        /// <summary>
+        /// One zoom level a wheel notch; the location under the cursor stays there.
+        /// </summary>
+        protected override void OnMouseWheel(MouseWheelEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            var position = e.GetPosition(this);
+            var location = ViewportPointToLocation(position);
+            _zoomLevel = Math.Max(MinZoomLevel, Math.Min(MaxZoomLevel, _zoomLevel + e.Delta / 120.0));
+            var point = ToWorld(location, _zoomLevel);
+            Center = FromWorld(new Point(point.X - position.X + ActualWidth / 2, point.Y - position.Y + ActualHeight / 2), _zoomLevel);
+            e.Handled = true;
         }
 
         private void OnViewChanged()
