@@ -88,19 +88,35 @@ namespace TourManager.Tests.Net
         }
 
         [DatabaseFact]
-        public async Task CopyProjectStoresOwnRowsAndLeavesTheSourceUnchanged()
+        public async Task CopyProjectStoresOwnRowsThatPointAtEachOtherAndLeavesTheSourceUnchanged()
         {
             TestDatabase.UseNewDatabase();
             var application = Seed.Application();
             var source = Seed.Project();
             using (var db = new TalvevoDb())
             {
-                db.TblCategories.Add(new TblCategory { ProjectId = source.Id, Description = "Food", SortIndex = 1, HeaderText = new TblLanguage { ProjectId = source.Id, Description = "CATEGORY_HEADER", En = "Food" } });
-                db.TblLevel.Add(new TblLevel { ProjectId = source.Id, Description = "Ground", HeaderText = new TblLanguage { ProjectId = source.Id, Description = "LEVEL_HEADER", En = "Ground" } });
-                var tour = new TblTour { ProjectId = source.Id, Description = "Walk" };
+                var category = new TblCategory { ProjectId = source.Id, Description = "Food", SortIndex = 1, HeaderText = new TblLanguage { ProjectId = source.Id, Description = "CATEGORY_HEADER", En = "Food" } };
+                var level = new TblLevel { ProjectId = source.Id, Description = "Ground", HeaderText = new TblLanguage { ProjectId = source.Id, Description = "LEVEL_HEADER", En = "Ground" } };
+                var tour = new TblTour
+                {
+                    ProjectId = source.Id, Description = "Walk", TourData = "F1 M 11.2,47.1 L 11.3,47.2", Color = "255,0,0", TourWidth = 7,
+                    HeaderText = new TblLanguage { ProjectId = source.Id, Description = "TOUR_HEADER", En = "Walk" },
+                    DetailText = new TblLanguage { ProjectId = source.Id, Description = "TOUR_DETAIL", En = "Along the quay" },
+                    Level = level, Category = category
+                };
                 tour.TblTourPoints.Add(new TblCoordinates { Vector = new Exchange.Export.ExVector { Lat = 47.1, Lon = 11.2 } });
                 db.TblTours.Add(tour);
-                db.TblPois.Add(new TblPoi { ProjectId = source.Id, Description = "Tower" });
+                db.TblPois.Add(new TblPoi
+                {
+                    ProjectId = source.Id, Description = "Tower", Coordinates = new Exchange.Export.ExVector { Lat = 47.3, Lon = 11.4 },
+                    HeaderText = new TblLanguage { ProjectId = source.Id, Description = "POI_HEADER", En = "Tower" }, Level = level,
+                    Content = new TblContent { Link = "https://tower.example", AutoPlay = true },
+                    JumpToTourAction = new TblJumpToTourActionSet { Tour = tour, Millisecond = 1500, ZoomLevel = 17 }
+                });
+                db.TblProjects.Find(source.Id).TblLinks.Add(new TblLink { Name = "Shop", Title = new TblLanguage { ProjectId = source.Id, Description = "LINK_TITLE", En = "To the shop" } });
+                db.SaveChanges();
+                // The icon's point belongs to the tour, so it is set once both are stored.
+                tour.TourIconPosition = tour.TblTourPoints.Single();
                 db.SaveChanges();
             }
             application.CurrentProjectId = source.Id;
@@ -119,13 +135,28 @@ namespace TourManager.Tests.Net
                 Assert.Equal("Food", category.HeaderText.En);
                 Assert.NotEqual(sourceCategory.HeaderTextId, category.HeaderTextId);
                 Assert.Equal(copy.Id, category.HeaderText.ProjectId);
-                Assert.Equal("Ground", db.TblLevel.Single(x => x.ProjectId == copy.Id).HeaderText.En);
-                Assert.Equal(47.1, db.TblTours.Single(x => x.ProjectId == copy.Id).TblTourPoints.Single().Vector.Lat);
-                Assert.Equal("Tower", db.TblPois.Single(x => x.ProjectId == copy.Id).Description);
+                var level = db.TblLevel.Single(x => x.ProjectId == copy.Id);
+                Assert.Equal("Ground", level.HeaderText.En);
+                var tour = db.TblTours.Single(x => x.ProjectId == copy.Id);
+                Assert.Equal(47.1, tour.TblTourPoints.Single().Vector.Lat);
+                Assert.Equal(tour.TblTourPoints.Single().Id, tour.TourIconPositionId);
+                Assert.Equal(("F1 M 11.2,47.1 L 11.3,47.2", "255,0,0", 7), (tour.TourData, tour.Color, tour.TourWidth));
+                Assert.Equal(("Walk", "Along the quay", copy.Id), (tour.HeaderText.En, tour.DetailText.En, tour.DetailText.ProjectId));
+                Assert.Equal((level.Id, category.Id), (tour.LevelId, tour.CategoryId));
+                var poi = db.TblPois.Single(x => x.ProjectId == copy.Id);
+                Assert.Equal(("Tower", 47.3, 11.4, "Tower", level.Id), (poi.Description, poi.Coordinates.Lat, poi.Coordinates.Lon, poi.HeaderText.En, poi.LevelId));
+                Assert.Equal(("https://tower.example", true), (poi.Content.Link, poi.Content.AutoPlay));
+                Assert.Equal((tour.Id, 1500, 17.0), (poi.JumpToTourAction.TourId, poi.JumpToTourAction.Millisecond, poi.JumpToTourAction.ZoomLevel));
+                var link = copy.TblLinks.Single();
+                Assert.Equal(("Shop", "To the shop", copy.Id), (link.Name, link.Title.En, link.Title.ProjectId));
                 Assert.Equal(2, db.TblCategories.Count());
+                Assert.Equal(2, db.Set<TblContent>().Count());
                 Assert.Equal(source.Id, sourceCategory.HeaderText.ProjectId);
                 Assert.Equal("Food", sourceCategory.HeaderText.En);
-                Assert.Equal(1, db.TblTours.Single(x => x.ProjectId == source.Id).TblTourPoints.Count);
+                var sourceTour = db.TblTours.Single(x => x.ProjectId == source.Id);
+                Assert.Equal(1, sourceTour.TblTourPoints.Count);
+                Assert.Equal(sourceTour.Id, db.TblPois.Single(x => x.ProjectId == source.Id).JumpToTourAction.TourId);
+                Assert.NotEqual(link.Id, db.TblProjects.Find(source.Id).TblLinks.Single().Id);
             }
         }
 

@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Database;
@@ -8,7 +10,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
 {
     /// <summary>
     /// Copies the open project into a new project of the same master: its categories, levels,
-    /// tours and POIs with their texts become new rows; the media they use are shared.
+    /// tours, POIs (with their content and jump actions) and links with their texts become new
+    /// rows that point at each other; the media they use are shared.
     /// </summary>
     public class VmCopyProject : VmTourManagerBase
     {
@@ -55,74 +58,101 @@ namespace TALVEVO.TourManagerV3.ViewModel
             // The children name the project by id, so the copy is stored first.
             await Db.SaveChangesAsync();
 
+            var categories = new Dictionary<int, TblCategory>();
             foreach (var category in Db.TblCategories.Where(x => x.ProjectId == _source.Id).ToList())
             {
-                Db.TblCategories.Add(new TblCategory
+                categories[category.Id] = CopyRow(category, copy, x =>
                 {
-                    ProjectId = copy.Id,
-                    Description = category.Description,
-                    IsDeactived = category.IsDeactived,
-                    SortIndex = category.SortIndex,
-                    HeaderText = CopyText(category.HeaderText, copy),
-                    DetailText = CopyText(category.DetailText, copy),
-                    ImageId = category.ImageId
+                    x.HeaderText = CopyRow(category.HeaderText, copy);
+                    x.DetailText = CopyRow(category.DetailText, copy);
                 });
             }
+            var levels = new Dictionary<int, TblLevel>();
             foreach (var level in Db.TblLevel.Where(x => x.ProjectId == _source.Id).ToList())
             {
-                Db.TblLevel.Add(new TblLevel
-                {
-                    ProjectId = copy.Id,
-                    Description = level.Description,
-                    IsDeactived = level.IsDeactived,
-                    SortIndex = level.SortIndex,
-                    HeaderText = CopyText(level.HeaderText, copy),
-                    OverlayId = level.OverlayId
-                });
+                levels[level.Id] = CopyRow(level, copy, x => x.HeaderText = CopyRow(level.HeaderText, copy));
             }
+            var tours = new Dictionary<int, TblTour>();
+            var iconPositions = new List<Action>();
             foreach (var tour in Db.TblTours.Where(x => x.ProjectId == _source.Id).ToList())
             {
-                var tourCopy = new TblTour
+                tours[tour.Id] = CopyRow(tour, copy, tourCopy =>
                 {
-                    ProjectId = copy.Id,
-                    Description = tour.Description,
-                    IsCircularCourse = tour.IsCircularCourse,
-                    TblVideo360ContainerId = tour.TblVideo360ContainerId
-                };
-                foreach (var point in tour.TblTourPoints)
-                {
-                    tourCopy.TblTourPoints.Add(new TblCoordinates { Vector = new Exchange.Export.ExVector { Alt = point.Vector.Alt, Lat = point.Vector.Lat, Lon = point.Vector.Lon } });
-                }
-                foreach (var syncPoint in tour.TblTourSyncPoints)
-                {
-                    tourCopy.TblTourSyncPoints.Add(new TblTourSyncPoints { TimeId = syncPoint.TimeId, Latitude = syncPoint.Latitude, Longitude = syncPoint.Longitude });
-                }
-                Db.TblTours.Add(tourCopy);
+                    tourCopy.HeaderText = CopyRow(tour.HeaderText, copy);
+                    tourCopy.DetailText = CopyRow(tour.DetailText, copy);
+                    tourCopy.Level = CopyOf(levels, tour.LevelId);
+                    tourCopy.Category = CopyOf(categories, tour.CategoryId);
+                    // The icon's point belongs to the tour, so it is set once both are stored.
+                    tourCopy.TourIconPositionId = tourCopy.TourIconPositionTourId = null;
+                    foreach (var point in tour.TblTourPoints)
+                    {
+                        var pointCopy = new TblCoordinates { Vector = new Exchange.Export.ExVector { Alt = point.Vector.Alt, Lat = point.Vector.Lat, Lon = point.Vector.Lon } };
+                        tourCopy.TblTourPoints.Add(pointCopy);
+                        if (point.Id == tour.TourIconPositionId)
+                        {
+                            iconPositions.Add(() => tourCopy.TourIconPosition = pointCopy);
+                        }
+                    }
+                    foreach (var syncPoint in tour.TblTourSyncPoints)
+                    {
+                        tourCopy.TblTourSyncPoints.Add(new TblTourSyncPoints { TimeId = syncPoint.TimeId, Latitude = syncPoint.Latitude, Longitude = syncPoint.Longitude });
+                    }
+                });
             }
             foreach (var poi in Db.TblPois.Where(x => x.ProjectId == _source.Id).ToList())
             {
-                Db.TblPois.Add(new TblPoi { ProjectId = copy.Id, Description = poi.Description });
+                CopyRow(poi, copy, x =>
+                {
+                    x.HeaderText = CopyRow(poi.HeaderText, copy);
+                    x.DetailText = CopyRow(poi.DetailText, copy);
+                    x.Level = CopyOf(levels, poi.LevelId);
+                    x.Content = CopyRow(poi.Content, copy);
+                    x.JumpToTourAction = CopyRow(poi.JumpToTourAction, copy, action => action.Tour = CopyOf(tours, action.TourId));
+                });
             }
+            foreach (var link in _source.TblLinks.ToList())
+            {
+                CopyRow(link, copy, x =>
+                {
+                    x.Link = CopyRow(link.Link, copy);
+                    x.Title = CopyRow(link.Title, copy);
+                });
+            }
+            await Db.SaveChangesAsync();
+            iconPositions.ForEach(x => x());
             await Db.SaveChangesAsync();
             await OnNavigateBack();
         }
 
         /// <summary>
-        /// A new text row with the same texts, belonging to the copy.
+        /// A new row with the same stored values as <paramref name="row"/>, with a key of its own
+        /// and, where it has one, the copy's project; <paramref name="relink"/> points its
+        /// references at the copy's rows before it is added. Media are shared, not copied.
         /// </summary>
-        private TblLanguage CopyText(TblLanguage text, TblProject copy)
+        private T CopyRow<T>(T row, TblProject copy, Action<T> relink = null) where T : class
         {
-            if (text == null)
+            if (row == null)
             {
                 return null;
             }
-            var textCopy = new TblLanguage { TblProject = copy };
-            var values = Db.Entry(text).CurrentValues.Clone();
-            values[nameof(TblLanguage.Id)] = 0;
-            values[nameof(TblLanguage.ProjectId)] = copy.Id;
-            Db.Entry(textCopy).State = System.Data.Entity.EntityState.Added;
-            Db.Entry(textCopy).CurrentValues.SetValues(values);
-            return textCopy;
+            var values = Db.Entry(row).CurrentValues.Clone();
+            values["Id"] = 0;
+            if (values.PropertyNames.Contains("ProjectId"))
+            {
+                values["ProjectId"] = copy.Id;
+            }
+            var rowCopy = (T)values.ToObject();
+            relink?.Invoke(rowCopy);
+            Db.Set<T>().Add(rowCopy);
+            return rowCopy;
+        }
+
+        /// <summary>
+        /// The copy of the row with the id, or null when there is none.
+        /// </summary>
+        private static T CopyOf<T>(Dictionary<int, T> copies, int? id) where T : class
+        {
+            return id.HasValue && copies.TryGetValue(id.Value, out var rowCopy) ? rowCopy : null;
         }
     }
 }
