@@ -115,8 +115,7 @@ namespace Microsoft.Maps.MapControl.WPF
             if (!e.Handled && e.LeftButton == MouseButtonState.Pressed && _lastMousePosition.HasValue)
             {
                 // The location that was under the cursor follows it.
-                var center = ToWorld(_center, _zoomLevel);
-                Center = FromWorld(new Point(center.X - position.X + _lastMousePosition.Value.X, center.Y - position.Y + _lastMousePosition.Value.Y), _zoomLevel);
+                Center = ViewportPointToLocation(new Point(ActualWidth / 2 + _lastMousePosition.Value.X - position.X, ActualHeight / 2 + _lastMousePosition.Value.Y - position.Y));
             }
             _lastMousePosition = position;
         }

@@ -123,6 +123,9 @@ namespace TALVEVO.TourManagerV3.ViewModel
             set
             {
                 _resetAction = value;
+                // The view listens only from now on, so what the page set before is raised again.
+                OnPropertyChanged(nameof(Tour));
+                OnPropertyChanged(nameof(OverlayUri));
                 LoadRoute();
             }
         }
@@ -164,9 +167,6 @@ namespace TALVEVO.TourManagerV3.ViewModel
         private void LoadRoute()
         {
             _resetAction?.Invoke();
-            // The view listens only from its load on, so what the page set before is raised again.
-            OnPropertyChanged(nameof(Tour));
-            OnPropertyChanged(nameof(OverlayUri));
             if (Poi != null)
             {
                 // A POI opens for selecting, so it can be moved; the view places it.
