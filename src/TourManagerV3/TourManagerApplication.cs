@@ -61,8 +61,7 @@ namespace TALVEVO.TourManagerV3
                     var currentValue = _currentProjectId;
                     _currentProjectId = value;
 
-                    // Raised before the lock check, so listeners can briefly see an id that is
-                    // then reset to -1 below.
+                    // Raised before the lock check; a refused project raises it again with -1 below.
                     OnPropertyChanged("CurrentProjectId");
 
                     if (currentValue > -1)
@@ -72,13 +71,14 @@ namespace TALVEVO.TourManagerV3
                         var prevProject =
                             db.TblProjects.FirstOrDefault(x => x.Id == currentValue);
 
-                        if (prevProject == null)
-                            return;
+                        // A deleted previous project has no lock to free; the new one is still taken.
+                        if (prevProject != null)
+                        {
+                            prevProject.IsLockedForEditing = false;
+                            prevProject.IsLockedByUserName = null;
 
-                        prevProject.IsLockedForEditing = false;
-                        prevProject.IsLockedByUserName = null;
-
-                        db.SaveChanges();
+                            db.SaveChanges();
+                        }
                     }
 
                     if (_currentProjectId > -1)
@@ -99,6 +99,7 @@ namespace TALVEVO.TourManagerV3
                             // Fall back to "no project" so the rest of the application does not
                             // work on a project another machine is editing.
                             _currentProjectId = -1;
+                            OnPropertyChanged("CurrentProjectId");
                             return;
                         }
 

@@ -43,10 +43,15 @@ namespace TourManager.Tests.Net
         {
             TestDatabase.UseNewDatabase();
             var projectId = AddProject("OTHER-PC");
+            var application = new TourManagerApplication();
+            var raised = -2;
+            application.PropertyChanged += (sender, e) => raised = application.CurrentProjectId;
 
-            var application = new TourManagerApplication { CurrentProjectId = projectId };
+            application.CurrentProjectId = projectId;
 
             Assert.Equal(-1, application.CurrentProjectId);
+            // Listeners are told of the refusal too.
+            Assert.Equal(-1, raised);
             Assert.True(application.CanceledLoadingFromStartPara);
             Assert.Equal("OTHER-PC", Read(projectId).IsLockedByUserName);
         }

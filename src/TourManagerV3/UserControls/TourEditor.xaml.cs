@@ -342,6 +342,8 @@ namespace TALVEVO.TourManagerV3.UserControls
                 memoryStream.Write(buffer, 0, bytesRead);
                 bytesRead = imageReader.Read(buffer, 0, 100);
             }
+            // Closing the reader closes the response stream, which hands the connection back.
+            imageReader.Close();
             bitmapData.BeginInit();
             // Writing left the position at the end, so the stream is rewound for the bitmap to
             // read the copied bytes.

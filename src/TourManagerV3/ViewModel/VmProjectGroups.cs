@@ -161,6 +161,8 @@ namespace TALVEVO.TourManagerV3.ViewModel
             catch (Exception exp)
             {
                 Log.LogError(string.Format("SaveNewGroup_Execute Fehler: {0}", exp.ToStringRecursive()));
+                // The unsaved group leaves the shared context, so later saves do not write it.
+                Db.TblProjectGroups.Remove(newGroup);
                 IsBusy = false;
                 await ShowOkMessageBox(exp.Message, Resources.ErrorSavingChanges, null, MessageBoxIconTypes.Error);
                 return;

@@ -296,6 +296,13 @@ namespace TALVEVO.TourManagerV3.UserControls.Video
       using (var db = new TalvevoDb())
       {
         var tour = await db.TblTours.FirstOrDefaultAsync(t => t.Id == _currentTourId);
+        // A later call has asked for another tour while this one waited: that call sets the player.
+        if (_currentTourId != dbId) return false;
+        if (tour == null)
+        {
+          PlayerStatus = EnumVideoPlayerStatus.NoTourSelected;
+          return false;
+        }
         var container = tour.TblVideo360Container;
         if ( container == null )
         {
