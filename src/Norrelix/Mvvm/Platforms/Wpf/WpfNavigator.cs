@@ -170,9 +170,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf
             loadedWindow.Top = newTop + (parentWindow.ActualHeight - loadedWindow.ActualHeight) / 2;
             loadedWindow.Left = newLeft + (parentWindow.ActualWidth - loadedWindow.ActualWidth) / 2;
 
-            // Removed from Loaded, but the handler was attached to ContentRendered, so it stays
-            // attached.
-            loadedWindow.Loaded -= CenterWindow;
+            // Centred once: the handler leaves the event it was attached to.
+            loadedWindow.ContentRendered -= CenterWindow;
         }
 
         private async Task WindowOnClosing(object sender, CancelEventArgs cancelEventArgs)

@@ -86,8 +86,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private async Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
         {
-            // The file dialog runs on a thread-pool task without a window owner.
-            var result = await Task.Factory.StartNew(() =>
+            // The file dialog runs on the window's own (STA) thread, owned by the active window.
+            var result = await Dispatcher.InvokeAsync(() =>
             {
                 var openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))

@@ -41,10 +41,10 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private void NorrelixUserControl_Loaded(object sender, RoutedEventArgs e)
         {
-            // Init runs on every Loaded event, and a control is loaded again each time it is put
-            // back in the visual tree.
+            // A control is loaded again each time it is put back in the visual tree; the set-up
+            // below runs on the first load only, so no handler is added twice.
+            Loaded -= NorrelixUserControl_Loaded;
             ViewModel.Init();
-            // These subscriptions are added on each load and never removed.
             ViewModel.AsyncMessageBoxEventHandler += ViewModel_AsyncMessageBoxEventHandler;
             ViewModel.MessageBoxEventHandler += ViewModel_MessageBoxEventHandler;
             ViewModel.PickFileAsync += ViewModelOnPickFileAsync;
@@ -81,8 +81,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private async Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
         {
-            // The dialog opens on a pool thread and is not owned by any window.
-            var result = await Task.Factory.StartNew(() =>
+            // The dialog runs on the control's own (STA) thread, owned by the active window.
+            var result = await Dispatcher.InvokeAsync(() =>
             {
                 var openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))

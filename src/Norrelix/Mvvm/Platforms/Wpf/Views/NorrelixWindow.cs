@@ -88,7 +88,8 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private async System.Threading.Tasks.Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
         {
-            var result = await System.Threading.Tasks.Task.Factory.StartNew(() =>
+            // The dialog runs on this window's own (STA) thread, owned by the active window.
+            var result = await Dispatcher.InvokeAsync(() =>
             {
                 var openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))
