@@ -143,6 +143,9 @@ namespace TALVEVO.TourManager.Classes
                     if ((counter%50) == 49)
                     {
                         var strXmlResponse = GetXmlResponse(Settings.Default.ElevationServiceAddress + "?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
+                        // A failed request was logged; the points then have no elevations.
+                        if (strXmlResponse == null)
+                            return null;
                         var doc = new XPathDocument(XmlImporter.ToStream(strXmlResponse));
                         var xPathNodeIterator = doc.CreateNavigator().Select("//*[name()='Elevations']/*[name()='int']");
                         while (xPathNodeIterator.MoveNext())
@@ -160,6 +163,8 @@ namespace TALVEVO.TourManager.Classes
                 else
                 {
                     var strXmlResponse = GetXmlResponse(Settings.Default.ElevationServiceAddress + "?points=" + strRequestUrl + "&key=" + BingMapsKey + "&output=xml");
+                    if (strXmlResponse == null)
+                        return null;
                     var doc = new XPathDocument(XmlImporter.ToStream(strXmlResponse));
                     var xPathNodeIterator = doc.CreateNavigator().Select("//*[name()='Elevations']/*[name()='int']");
                     while (xPathNodeIterator.MoveNext())

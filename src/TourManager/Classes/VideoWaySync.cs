@@ -161,9 +161,9 @@ namespace TALVEVO.TourManager.Classes
                         }
                         catch (Exception e)
                         {
-                            // A failed batch leaves its slot empty, so those points are missing
-                            // from the saved route.
+                            // A failed batch fails the export: the stored route stays as it was.
                             Log.LogError(e.ToStringRecursive());
+                            throw;
                         }
                     });
 
@@ -251,12 +251,14 @@ namespace TALVEVO.TourManager.Classes
                 foreach (var p in calculatedPoints)
                 {
                     // Keys run from the earlier sync point's Id upward; the final point's Id is
-                    // not added here.
+                    // added after the loop.
                     PointTimeData.Add(lstPoint.Id + idx, p);
                     idx++;
                 }
                 lastPoint = syncPoint;
             }
+            if (lastPoint != null)
+                PointTimeData[lastPoint.Id] = lastPoint.SyncPoint;
         }
 
         /// <summary>
@@ -430,9 +432,24 @@ namespace TALVEVO.TourManager.Classes
             else
             {
                 // Replaces the coordinate but leaves the previously inserted route vertex in
-                // place.
+                // place; the stored sync point moves with it.
                 oldPoint.SyncPoint = new Point(newGoeCoordinate.X, newGoeCoordinate.Y);
                 CalculateData();
+
+                if (!isLoading)
+                {
+                    using (var context = new TalvevoDb())
+                    {
+                        var t = context.TblTours.FirstOrDefault(t1 => t1.Id == _currentTourId);
+                        var d = t.TblTourSyncPoints.FirstOrDefault(e => e.TimeId == pointTimeId);
+                        if (d != null)
+                        {
+                            d.Latitude = newGoeCoordinate.X;
+                            d.Longitude = newGoeCoordinate.Y;
+                            context.SaveChanges();
+                        }
+                    }
+                }
             }
 
             return true;
@@ -443,9 +460,9 @@ namespace TALVEVO.TourManager.Classes
             var point = VideoSyncPoints.FirstOrDefault(e => e.Id == pointTimeId);
             if (point != null)
             {
-                // Removes every route vertex equal to the sync point, including any original
-                // vertex at the same spot.
-                var tmpS = OriginalGraph.Where(p => p == point.SyncPoint).ToList();
+                // Removes the one vertex inserted for the sync point; an original vertex at the
+                // same spot stays.
+                var tmpS = OriginalGraph.Where(p => p == point.SyncPoint).Take(1).ToList();
                 foreach (var p in tmpS)
                 {
                     OriginalGraph.Remove(p);

@@ -32,6 +32,11 @@ namespace TourManager.Tests.MapEditor
             Assert.Equal("Harbour walk", tour.Tourname);
             Assert.Equal(new[] { 47.26, 47.27 }, tour.Locations.Select(x => x.Latitude));
             Assert.Equal(new[] { 11.39, 11.40 }, tour.Locations.Select(x => x.Longitude));
+
+            // KML files declare their namespace; they are read the same way.
+            Assert.True(XmlImporter.Import(kml.Replace("<kml ", @"<kml xmlns=""http://www.opengis.net/kml/2.2"" "), 0, out tours));
+            Assert.Equal("Harbour walk", Assert.Single(tours).Tourname);
+            Assert.Equal(new[] { 47.26, 47.27 }, tours[0].Locations.Select(x => x.Latitude));
         }
 
         [Fact]

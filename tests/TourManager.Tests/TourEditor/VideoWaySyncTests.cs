@@ -67,5 +67,19 @@ namespace TourManager.Tests.TourEditor
                 Assert.Empty(db.Set<TblTourSyncPoints>());
             }
         }
+
+        [DatabaseFact]
+        public void TheLibrarysSyncStoresASyncPointMovedAlongTheRoute()
+        {
+            var tourId = AddTour();
+            var moved = new Point(11.002, 47.001);
+            var sync = new TALVEVO.TourManager.Classes.VideoWaySync(tourId, _route.ToList());
+            Assert.True(sync.AddNewFixPoint(2, new Point(11.001, 47.0), false));
+
+            Assert.True(sync.AddNewFixPoint(2, moved, false));
+
+            var reloaded = new TALVEVO.TourManager.Classes.VideoWaySync(tourId, _route.ToList());
+            Assert.Contains(reloaded.VideoSyncPoints, x => x.Id == 2 && x.SyncPoint == moved);
+        }
     }
 }

@@ -28,15 +28,15 @@ namespace TALVEVO.TourManager.Classes.GpsImport
             foreach (var placemark in placemarks)
             {
                 var tour = new TourLocations();
-                var names = placemark.Descendants().Where(tour1 => tour1.Name == "name")
+                var names = placemark.Descendants().Where(tour1 => tour1.Name.LocalName == "name")
                     .Select(tour1 => tour1.Value);
                 // The tour name is the first descendant called "name"; it is null if there is
                 // none.
                 tour.Tourname = names.FirstOrDefault();
 
-                // Only the first LineString's coordinates are used. A placemark without one passes
-                // null to ParseCoordinates.
-                var coordinates = ParseCoordinates(placemark.Descendants("LineString").Descendants("coordinates").Select(linestring => linestring.Value).FirstOrDefault());
+                // Only the first LineString's coordinates are used, matched by local name like the
+                // placemarks (KML files declare a namespace). A placemark without one gets no points.
+                var coordinates = ParseCoordinates(placemark.Descendants().Where(x => x.Name.LocalName == "LineString").Descendants().Where(x => x.Name.LocalName == "coordinates").Select(linestring => linestring.Value).FirstOrDefault() ?? "");
                 tour.Locations = coordinates;
                 gpsTourLocations.Add(tour);
             }

@@ -100,38 +100,34 @@ namespace TALVEVO.TourManager.Classes.MapShapes
             var path = (EncapsulatedShape as Path).Data as PathGeometry;
             var figures = path.Figures[0];
             figures.StartPoint = _projectedPoints[0];
-            // i serves both as the segment index and as an offset into the projected points, so it
-            // only lines up when every segment before is a single-point LineSegment. Multi-point
-            // segments advance i and also skip later segments.
+            // i is the segment index and p the next projected point, taken in the order the
+            // constructor added the locations.
+            var p = 1;
             for (int i = 0; i < figures.Segments.Count; i++)
             {
                 if (figures.Segments[i] is LineSegment)
                 {
                     var seg = figures.Segments[i] as LineSegment;
-                    seg.Point = _projectedPoints[i + 1];
+                    seg.Point = _projectedPoints[p++];
                 }
                 else if (figures.Segments[i] is QuadraticBezierSegment)
                 {
                     var seg = figures.Segments[i] as QuadraticBezierSegment;
-                    seg.Point1 = _projectedPoints[i + 1];
-                    i++;
-                    seg.Point2 = _projectedPoints[i + 1];
+                    seg.Point1 = _projectedPoints[p++];
+                    seg.Point2 = _projectedPoints[p++];
                 }
                 else if (figures.Segments[i] is BezierSegment)
                 {
                     var seg = figures.Segments[i] as BezierSegment;
-                    seg.Point1 = _projectedPoints[i + 1];
-                    i++;
-                    seg.Point2 = _projectedPoints[i + 1];
-                    i++;
-                    seg.Point3 = _projectedPoints[i + 1];
+                    seg.Point1 = _projectedPoints[p++];
+                    seg.Point2 = _projectedPoints[p++];
+                    seg.Point3 = _projectedPoints[p++];
                 }else if (figures.Segments[i] is PolyLineSegment)
                 {
                     var seg = figures.Segments[i] as PolyLineSegment;
                     for (int it = 0; it < seg.Points.Count; it++)
                     {
-                        seg.Points[it] = _projectedPoints[i + 1];
-                        i++;
+                        seg.Points[it] = _projectedPoints[p++];
                     }
                 }
             }

@@ -75,13 +75,13 @@ namespace TALVEVO.TourManager.Classes.MapShapes
             var path = (EncapsulatedShape as Path).Data as PathGeometry;
             var figures = path.Figures[0];
             figures.StartPoint = _projectedPoints[0];
-            // Projected point i+1 fills segment i; this matches the location order only when every
-            // segment is a LineSegment.
+            // Only LineSegments have a location, so each takes the next projected point in turn.
+            var p = 1;
             for (var i = 0; i < figures.Segments.Count; i++)
                 if (figures.Segments[i] is LineSegment)
                 {
                     var seg = figures.Segments[i] as LineSegment;
-                    seg.Point = _projectedPoints[i + 1];
+                    seg.Point = _projectedPoints[p++];
                 }
 
             // Style comes from the wrapped element; the shape never takes hit tests.

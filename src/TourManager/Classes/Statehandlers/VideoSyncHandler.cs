@@ -86,6 +86,8 @@ namespace TALVEVO.TourManager.Classes.Statehandlers
                 // The fix point closest to the current marker is remembered, so its time key can
                 // be used on release or when the marker snaps back.
                 MovedStartTimePointPair = GetClosestPoint(currentPoint, TimePointData, out dis);
+                // The drag starts where the marker stands, so a release without a move keeps it there.
+                MovedPoint = currentPoint;
                 _pointSelected = true;
                 Console.WriteLine("POINT SELECTED");
             }
@@ -97,6 +99,8 @@ namespace TALVEVO.TourManager.Classes.Statehandlers
                 Console.WriteLine($"Distance2: {distance2}");
                 if (distance2 < 5)
                 {
+                    // Likewise a sync point: only a drag off the path deletes it.
+                    MovedSyncPoint = CurrentSyncPoint.SyncPoint;
                     _syncPointSelected = true;
                     Console.WriteLine("SYNCPOINT SELECTED");
                 }
@@ -253,9 +257,9 @@ namespace TALVEVO.TourManager.Classes.Statehandlers
 
         /// <summary>
         /// Returns the foot of the perpendicular on the closest flattened segment, or null beyond
-        /// 15 units. Segment distance is measured in viewport space, but the foot is computed from
-        /// the unprojected position. With fewer than two points the loop never runs, so the result
-        /// is always null.
+        /// 15 units. The distance is measured with the segments and the position projected into
+        /// the viewport; the foot is computed on the unprojected segment. With fewer than two points
+        /// the loop never runs, so the result is always null.
         /// </summary>
         public Point? GetPointCloseToPath(Point position, out double distance)
         {
@@ -267,14 +271,14 @@ namespace TALVEVO.TourManager.Classes.Statehandlers
             var points = flattenedPoints.ToList();
             for (var i = 0; i < points.Count() - 1; i++)
             {
-                var line = points[i];
-                var nextLine = points[i + 1];
+                var line = MapHelper.LocationPointToViewportPoint(points[i]);
+                var nextLine = MapHelper.LocationPointToViewportPoint(points[i + 1]);
                 var distanceToLine = GeometryHelper.NormalDistanceClipped(ref line, ref nextLine, ref viewport);
                 if (distanceToLine < minDistance)
                 {
                     minDistance = distanceToLine;
-                    firstPoint = line;
-                    secondPoint = nextLine;
+                    firstPoint = points[i];
+                    secondPoint = points[i + 1];
                 }
             }
 

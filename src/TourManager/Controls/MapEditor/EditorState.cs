@@ -303,6 +303,14 @@ namespace TALVEVO.TourManager.Controls.MapEditor
                     this.IsStarted = false;
                 }
             }
+            else if (point == this.Segments.Count)
+            {
+                // Closed by the close command, the last point has no segment after it: without its
+                // segment the close line runs from the point before. A shape left without segments
+                // is neither started nor closed.
+                this.RemoveSegment(this.LastSegment);
+                this.IsClosed = this.IsStarted;
+            }
             else
             {
                 Point start = this.Segments[point - 1].StartPoint;
@@ -514,6 +522,9 @@ namespace TALVEVO.TourManager.Controls.MapEditor
                 s.Translate(xT, yT);
             GeometryHelper.Translate(ref this._currentStartPoint, xT, yT);
             GeometryHelper.Translate(ref this._currentEndPoint, xT, yT);
+            // The start and end locations follow the moved points.
+            this._currentStartPointVPL = new ViewPortLocation() { Location = ViewPortLocationExt.ConvertToLocation(this._currentStartPoint) };
+            this._currentEndPointVPL = new ViewPortLocation() { Location = ViewPortLocationExt.ConvertToLocation(this._currentEndPoint) };
 
         }
 
@@ -625,11 +636,11 @@ namespace TALVEVO.TourManager.Controls.MapEditor
 
         /// <summary>
         /// Accepts "." as the decimal mark under any culture by swapping in the current culture's
-        /// currency decimal separator before parsing. The result is multiplied by scale.
+        /// number decimal separator before parsing. The result is multiplied by scale.
         /// </summary>
         private static double ReadDouble(string term, double scale = 1)
         {
-            return double.Parse(term.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator),
+            return double.Parse(term.Replace(".", System.Globalization.CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator),
                 System.Globalization.CultureInfo.CurrentCulture) * scale;
         }
 

@@ -28,8 +28,9 @@ namespace TALVEVO.TourManager.Controls.MapEditor
             EndPoint = _points[_points.Count - 1];
         }
 
-        public override Point EndPoint { get; set; }
-        public override Point StartPoint { get; set; }
+        // The ends are the first and last captured points, so they follow every transform.
+        public override Point EndPoint { get { return _points[_points.Count - 1]; } set { _points[_points.Count - 1] = value; } }
+        public override Point StartPoint { get { return _points[0]; } set { _points[0] = value; } }
         public override double StartAngle { get; protected set; }
 
         public override double EndAngle { get; protected set; }
@@ -101,7 +102,7 @@ namespace TALVEVO.TourManager.Controls.MapEditor
             for (int i = 0; i < _points.Count; ++i)
             {
                 Point p = _points[i];
-                GeometryHelper.RotatePoint(ref origin, ref p, angle);
+                p = GeometryHelper.RotatePoint(ref origin, ref p, angle);
                 _points[i] = p;
             }
         }

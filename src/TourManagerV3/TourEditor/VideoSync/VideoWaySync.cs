@@ -399,9 +399,10 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
             VideoSyncPoint existingTimePoint = VideoSyncPoints.FirstOrDefault(x => x.Id == pointTimeId);
             if (existingTimePoint != null)
             {
-                // Removes every route point equal to the sync point; ToList makes a copy, so the
-                // list can be changed inside the loop.
-                foreach (Point originalGraphEntry in OriginalGraph.ToList().Where(p => p == existingTimePoint.SyncPoint))
+                // Removes the one route point inserted for the sync point, so an original route
+                // point at the same spot stays; ToList makes a copy, so the list can be changed
+                // inside the loop.
+                foreach (Point originalGraphEntry in OriginalGraph.ToList().Where(p => p == existingTimePoint.SyncPoint).Take(1))
                 {
                     OriginalGraph.Remove(originalGraphEntry);
                 }
