@@ -91,10 +91,10 @@ namespace TALVEVO.TourManagerV3.TourEditor.Segments
 
         public static string FormatDouble(double scale, double value)
         {
-            // The currency decimal separator of the current culture is swapped for ".", so
+            // The number decimal separator of the current culture is swapped for ".", so
             // exported text uses a dot whatever the locale. Example: 2.5 × 1 under a culture with
             // a comma separator gives "2.5".
-            return (value * scale).ToString().Replace(CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator, ".");
+            return (value * scale).ToString().Replace(CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator, ".");
         }
 
         public static string FormatPoint(double scale, Point value, double shiftX = 0, double shiftY = 0)

@@ -88,6 +88,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
             // Needs at least two points; with zero or one there are no segments, LastSegment is
             // null and this throws.
             AddSegment(new LineSegment(LastSegment.EndPoint, FirstSegment.StartPoint));
+            IsClosed = true;
         }
 
         #region Properties
@@ -367,6 +368,14 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                         IsStarted = false;
                     }
                 }
+                else if (point == Segments.Count)
+                {
+                    // Closed by the close command, the last point has no segment after it: without
+                    // its segment the close line runs from the point before. A shape left without
+                    // segments is neither started nor closed.
+                    RemoveSegment(LastSegment);
+                    IsClosed = IsStarted;
+                }
                 else
                 {
                     var first = Segments[point - 1].StartPoint;
@@ -611,10 +620,9 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         private static double ReadDouble(string term, double scale = 1.0)
         {
             // The dot is swapped for the current culture's separator so markup written with dots
-            // also parses where the comma is the decimal separator. The currency separator is
-            // used, which may differ from the number separator in some cultures.
+            // also parses where the comma is the decimal separator.
             return double.Parse(
-                       term.Replace(".",CultureInfo.CurrentCulture.NumberFormat.CurrencyDecimalSeparator),
+                       term.Replace(".",CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator),
                        CultureInfo.CurrentCulture)
                    *
                    scale;

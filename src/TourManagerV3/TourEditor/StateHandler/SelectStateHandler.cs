@@ -251,6 +251,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                     {
                         State.LastSegment.EndPoint = position;
                         State.CurrentEndPoint = position;
+                        State.CurrentEndPointVpl = new ViewPortLocation() { Location = position.ConvertToLocation() };
                         if (finalize)
                         {
                             State.LastSegment.FinalizeChanges();
@@ -278,6 +279,8 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 {
                     State.FirstSegment.StartPoint = position;
                     State.CurrentStartPoint = position;
+                    // The start marker is drawn from this location.
+                    State.CurrentStartPointVpl = new ViewPortLocation() { Location = position.ConvertToLocation() };
                     if (finalize)
                     {
                         State.FirstSegment.FinalizeChanges();

@@ -46,7 +46,8 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
             _previewActive = true;
             _previewPoint = vpl.Location.ConvertToPoint();
             Redraw();
-            e.Handled = true;
+            // The snap keys replay the last move without event arguments.
+            if (e != null) e.Handled = true;
         }
 
         public override void MouseUp(ViewPortLocation vpl, MouseEventArgs e)

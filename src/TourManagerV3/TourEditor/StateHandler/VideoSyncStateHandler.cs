@@ -90,7 +90,8 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
 
             _pointSelected = false;
             _syncPointSelected = false;
-            // A press starts a new drag: nothing is moved until the mouse moves.
+            // A press starts a new drag from the pressed item's own position (set below), so a
+            // release without a move leaves it where it is; only a drag off the route deletes.
             MovedPoint = null;
             MovedSyncPoint = null;
 
@@ -105,6 +106,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 // Keeps the time key nearest the marker; the release stores or deletes the fix
                 // point under this time.
                 this.MovedStartTimePointPair = GetClosestPoint(this._currentPoint, this.TimePointData, out distance);
+                this.MovedPoint = this._currentPoint;
                 this._pointSelected = true;
             }
 
@@ -115,6 +117,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 Console.WriteLine($"CurrentSyncPointId: {CurrentSyncPoint.Id}");
                 if (IsHit(vpl, CurrentSyncPoint.SyncPoint))
                 {
+                    this.MovedSyncPoint = CurrentSyncPoint.SyncPoint;
                     this._syncPointSelected = true;
                 }
                 else
