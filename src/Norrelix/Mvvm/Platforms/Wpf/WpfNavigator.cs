@@ -146,7 +146,7 @@ namespace Norrelix.Mvvm.Platforms.Wpf
         {
             var loadedWindow = sender as Window;
             // The owner is the window on top of the stack at the time the window was created.
-            var parentWindow = (sender as Window)?.Owner;
+            var parentWindow = loadedWindow?.Owner;
 
             if (parentWindow == null)
             {
@@ -219,7 +219,7 @@ namespace Norrelix.Mvvm.Platforms.Wpf
             }
             catch (Exception e)
             {
-                Norrelix.Log.Producer.Logging.Log.LogError($"WpfNavigator - NavigateToUrl - Konnte nicht zu Url: {navArgs.Url} navigieren." + Environment.NewLine + e.ToStringRecursive());
+                Logging.Log.LogError($"WpfNavigator - NavigateToUrl - Konnte nicht zu Url: {navArgs.Url} navigieren." + Environment.NewLine + e.ToStringRecursive());
             }
         }
 

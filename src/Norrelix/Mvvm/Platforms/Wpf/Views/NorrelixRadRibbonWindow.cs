@@ -59,12 +59,12 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
         {
             // The outer task only waits on the dialog thread, keeping the blocking Join off the
             // caller.
-            var result = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 string selectedPath = null;
                 // FolderBrowserDialog needs an STA thread, which a thread-pool task never is, so a
                 // dedicated thread is used.
-                var t = new Thread((ThreadStart) (() =>
+                var t = new Thread(() =>
                 {
                     var dialog = new FolderBrowserDialog {ShowNewFolderButton = false};
                     if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.Cancel)
@@ -73,21 +73,19 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
                     }
                     // Only Cancel returns null; any other result gives the selected path.
                     selectedPath = dialog.SelectedPath;
-                }));
+                });
 
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
                 t.Join();
                 return selectedPath;
             });
-
-            return result;
         }
 
         private async Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
         {
             // The file dialog runs on the window's own (STA) thread, owned by the active window.
-            var result = await Dispatcher.InvokeAsync(() =>
+            return await Dispatcher.InvokeAsync(() =>
             {
                 var openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))
@@ -109,7 +107,6 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
                 return openFileDialog.FileName;
             });
-            return result;
         }
         /// <summary>
         ///     This method will show a message box that displays synchronously.
@@ -122,7 +119,7 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
         }
 
         /// <summary>
-        ///     / This method will show a message box that displays asynchronously.
+        ///     This method will show a message box that displays asynchronously.
         ///     It will NOT pause any code execution until the Message Box is closed.
         /// </summary>
         /// <param name="e">Contains the message and title of the error that (maybe) is shown.</param>

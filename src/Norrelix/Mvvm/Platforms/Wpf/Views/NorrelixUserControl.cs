@@ -54,12 +54,12 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private async Task<string> ViewModelOnPickFolderAsync(object sender, EventArgs eventArgs)
         {
-            var result = await Task.Factory.StartNew(() =>
+            return await Task.Factory.StartNew(() =>
             {
                 string selectedPath = null;
                 // FolderBrowserDialog needs an STA thread, so it runs on its own thread that the
                 // task joins.
-                var t = new Thread((ThreadStart)(() =>
+                var t = new Thread(() =>
                 {
                     var dialog = new FolderBrowserDialog { ShowNewFolderButton = false };
                     // Only Cancel leaves the path null; any other result returns SelectedPath.
@@ -68,21 +68,19 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
                         return;
                     }
                     selectedPath = dialog.SelectedPath;
-                }));
+                });
 
                 t.SetApartmentState(ApartmentState.STA);
                 t.Start();
                 t.Join();
                 return selectedPath;
             });
-
-            return result;
         }
 
         private async Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
         {
             // The dialog runs on the control's own (STA) thread, owned by the active window.
-            var result = await Dispatcher.InvokeAsync(() =>
+            return await Dispatcher.InvokeAsync(() =>
             {
                 var openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))
@@ -103,7 +101,6 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
                 return openFileDialog.FileName;
             });
-            return result;
         }
         /// <summary>
         ///     This method will show a message box that displays synchronously.
@@ -116,7 +113,7 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
         }
 
         /// <summary>
-        ///     / This method will show a message box that displays asynchronously.
+        ///     This method will show a message box that displays asynchronously.
         ///     It will NOT pause any code execution until the Message Box is closed.
         /// </summary>
         /// <param name="e">Contains the message and title of the error that (maybe) is shown.</param>

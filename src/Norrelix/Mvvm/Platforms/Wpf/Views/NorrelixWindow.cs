@@ -61,12 +61,12 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
         private async System.Threading.Tasks.Task<string> ViewModelOnPickFolderAsync(object sender, EventArgs eventArgs)
         {
-            var result = await System.Threading.Tasks.Task.Factory.StartNew(() =>
+            return await System.Threading.Tasks.Task.Factory.StartNew(() =>
             {
                 string selectedPath = null;
                 // FolderBrowserDialog needs an STA thread; the pool task blocks on Join until the
                 // user closes it.
-                var t = new System.Threading.Thread((System.Threading.ThreadStart)(() =>
+                var t = new System.Threading.Thread(() =>
                 {
                     var dialog = new System.Windows.Forms.FolderBrowserDialog {ShowNewFolderButton = false};
                     // Only Cancel gives null; any other result returns the path.
@@ -75,21 +75,19 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
                         return;
                     }
                     selectedPath = dialog.SelectedPath;
-                }));
+                });
 
                 t.SetApartmentState(System.Threading.ApartmentState.STA);
                 t.Start();
                 t.Join();
                 return selectedPath;
             });
-
-            return result;
         }
 
         private async System.Threading.Tasks.Task<string> ViewModelOnPickFileAsync(object sender, PickFileAsyncEventArgs pickFileAsyncEventArgs)
         {
             // The dialog runs on this window's own (STA) thread, owned by the active window.
-            var result = await Dispatcher.InvokeAsync(() =>
+            return await Dispatcher.InvokeAsync(() =>
             {
                 var openFileDialog = new Microsoft.Win32.OpenFileDialog();
                 if (!string.IsNullOrWhiteSpace(pickFileAsyncEventArgs.Filter))
@@ -110,7 +108,6 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
 
                 return openFileDialog.FileName;
             });
-            return result;
         }
         /// <summary>
         ///     This method will show a message box that displays synchronously.
@@ -123,7 +120,7 @@ namespace Norrelix.Mvvm.Platforms.Wpf.Views
         }
 
         /// <summary>
-        ///     / This method will show a message box that displays asynchronously.
+        ///     This method will show a message box that displays asynchronously.
         ///     It will NOT pause any code execution until the Message Box is closed.
         /// </summary>
         /// <param name="e">Contains the message and title of the error that (maybe) is shown.</param>
