@@ -1,3 +1,4 @@
+using System.ComponentModel.DataAnnotations.Schema;
 using System.Data.Entity;
 using System.Data.Entity.ModelConfiguration.Conventions;
 using Exchange.Export;
@@ -44,7 +45,7 @@ namespace Database
                 .HasMany(g => g.TblProjectMasters).WithOptional().HasForeignKey(m => m.ProjectGroupId);
 
             modelBuilder.Entity<TblCoordinates>().HasKey(c => new { c.Id, c.TourId });
-            modelBuilder.Entity<TblCoordinates>().Property(c => c.Id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
+            modelBuilder.Entity<TblCoordinates>().Property(c => c.Id).HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
             modelBuilder.Entity<TblTour>()
                 .HasMany(t => t.TblTourPoints).WithRequired().HasForeignKey(c => c.TourId);
 
@@ -52,7 +53,7 @@ namespace Database
                 .HasOptional(t => t.TourIconPosition).WithMany().HasForeignKey(t => new { t.TourIconPositionId, t.TourIconPositionTourId });
 
             modelBuilder.Entity<TblTourSyncPoints>().HasKey(s => new { s.Id, s.TourId });
-            modelBuilder.Entity<TblTourSyncPoints>().Property(s => s.Id).HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
+            modelBuilder.Entity<TblTourSyncPoints>().Property(s => s.Id).HasDatabaseGeneratedOption(DatabaseGeneratedOption.Identity);
             modelBuilder.Entity<TblTour>()
                 .HasMany(t => t.TblTourSyncPoints).WithRequired().HasForeignKey(s => s.TourId);
 
