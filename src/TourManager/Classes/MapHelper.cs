@@ -48,14 +48,14 @@ namespace TALVEVO.TourManager.Classes
             return MapControl.LocationToViewportPoint(locationPoint.ConvertToLocation());
         }
 
-        public static Location ViewportPointToLocation(Point location)
+        public static Location ViewportPointToLocation(Point viewportPoint)
         {
-            return MapControl.ViewportPointToLocation(location);
+            return MapControl.ViewportPointToLocation(viewportPoint);
         }
 
-        public static Point ViewportPointToLocationPoint(Point locationPoint)
+        public static Point ViewportPointToLocationPoint(Point viewportPoint)
         {
-            return MapControl.ViewportPointToLocation(locationPoint).ConvertToPoint();
+            return MapControl.ViewportPointToLocation(viewportPoint).ConvertToPoint();
         }
 
         /// <summary>
@@ -103,12 +103,12 @@ namespace TALVEVO.TourManager.Classes
             }
             // Drops the trailing comma left by the loop, so an empty list would fail here.
             strRequestUrl.Remove(strRequestUrl.Length - 1, 1);
-            var a =
+            var requestUrl =
                 $@"{Settings.Default.ElevationServiceAddress}?points={strRequestUrl}&key={
                         BingMapsKey
                     }&output=xml";
             Log.LogInfo(string.Format("Loop Index: {0} von Point Index {1} bis Point Index {2} ", loopIndex, from, to));
-            var strXmlResponse = GetXmlResponse(a);
+            var strXmlResponse = GetXmlResponse(requestUrl);
             // A failed request yields null here, and the exception reaches the caller.
             var doc = new XPathDocument(XmlImporter.ToStream(strXmlResponse));
             var xPathNodeIterator = doc.CreateNavigator().Select("//*[name()='Elevations']/*[name()='int']");

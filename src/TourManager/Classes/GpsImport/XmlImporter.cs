@@ -28,8 +28,8 @@ namespace TALVEVO.TourManager.Classes.GpsImport
             foreach (var placemark in placemarks)
             {
                 var tour = new TourLocations();
-                var names = placemark.Descendants().Where(tour1 => tour1.Name.LocalName == "name")
-                    .Select(tour1 => tour1.Value);
+                var names = placemark.Descendants().Where(element => element.Name.LocalName == "name")
+                    .Select(element => element.Value);
                 // The tour name is the first descendant called "name"; it is null if there is
                 // none.
                 tour.Tourname = names.FirstOrDefault();
