@@ -119,8 +119,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.Segments
         {
             if (Modifiers.HasFlag(ModifierKeys.Shift))
             {
-                Point performanceCenter = GeometryHelper.NormalCenter(ref Start, ref End, ref Control);
-                return performanceCenter;
+                return GeometryHelper.NormalCenter(ref Start, ref End, ref Control);
             }
 
             return Control;
@@ -136,26 +135,24 @@ namespace TALVEVO.TourManagerV3.TourEditor.Segments
             {
                 var i = step / 20.0;
                 Point startPoint = StartPoint;
-                Point controlPoint = ControlPoint1;
-                Point controlPoint1 = ControlPoint2;
+                Point controlPoint1 = ControlPoint1;
+                Point controlPoint2 = ControlPoint2;
                 Point endPoint = EndPoint;
 
                 // Cubic Bernstein form: B(t) = (1-t)^3·P0 + 3(1-t)^2·t·P1 + 3(1-t)·t^2·P2 +
                 // t^3·P3. At t = 0.5 the weights are 0.125, 0.375, 0.375, 0.125.
                 var x =
                     Math.Pow(1 - i, 3) * startPoint.X +
-                    3 * Math.Pow(1 - i, 2) * i * controlPoint.X +
-                    3 * (1 - i) * Math.Pow(i, 2) * controlPoint1.X +
+                    3 * Math.Pow(1 - i, 2) * i * controlPoint1.X +
+                    3 * (1 - i) * Math.Pow(i, 2) * controlPoint2.X +
                     Math.Pow(i, 3) * endPoint.X;
                 var y =
                     Math.Pow(1 - i, 3) * startPoint.Y +
-                    3 * Math.Pow(1 - i, 2) * i * controlPoint.Y +
-                    3 * (1 - i) * Math.Pow(i, 2) * controlPoint1.Y +
+                    3 * Math.Pow(1 - i, 2) * i * controlPoint1.Y +
+                    3 * (1 - i) * Math.Pow(i, 2) * controlPoint2.Y +
                     Math.Pow(i, 3) * endPoint.Y;
 
-                Point pw = new Point(x, y);
-
-                FlattenedPoints.Add(pw);
+                FlattenedPoints.Add(new Point(x, y));
             }
         }
 
@@ -206,21 +203,21 @@ namespace TALVEVO.TourManagerV3.TourEditor.Segments
         /// </summary>
         public override double GetDistance(Point to)
         {
-            double performanceDistance = double.MaxValue;
+            double minDistance = double.MaxValue;
 
             for (int i = 0; i < FlattenedPoints.Count - 1; ++i)
             {
-                Point performance0 = FlattenedPoints[i];
-                Point performance1 = FlattenedPoints[i + 1];
+                Point a = FlattenedPoints[i];
+                Point b = FlattenedPoints[i + 1];
 
-                double performanceDist = GeometryHelper.NormalDistanceClipped(ref performance0, ref performance1, ref to);
-                if (performanceDist < performanceDistance)
+                double distance = GeometryHelper.NormalDistanceClipped(ref a, ref b, ref to);
+                if (distance < minDistance)
                 {
-                    performanceDistance = performanceDist;
+                    minDistance = distance;
                 }
             }
 
-            return performanceDistance;
+            return minDistance;
         }
 
         public override DraggableObject GetDraggable(Point at)
@@ -282,9 +279,9 @@ namespace TALVEVO.TourManagerV3.TourEditor.Segments
 
         public override IEnumerable<Point> GetFlattenedPoints()
         {
-            foreach (Point performance in FlattenedPoints)
+            foreach (Point point in FlattenedPoints)
             {
-                yield return performance;
+                yield return point;
             }
         }
 

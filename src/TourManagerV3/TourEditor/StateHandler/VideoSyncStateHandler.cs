@@ -314,8 +314,6 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         /// </summary>
         public Point? GetPointCloseToPath(Point position, out double distance)
         {
-            Point position_in = position;
-
             Point lineStart = new Point(double.NaN, double.NaN);
             Point lineEnd = new Point(double.NaN, double.NaN);
 
@@ -329,7 +327,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 Point startPoint = flattenedList[i];
                 Point endPoint = flattenedList[i + 1];
                 // The nearest segment wins; on equal distance the earlier one is kept.
-                double dist = GeoCoordinates.GeometryHelper.NormalDistanceClipped(ref startPoint, ref endPoint, ref position_in);
+                double dist = GeoCoordinates.GeometryHelper.NormalDistanceClipped(ref startPoint, ref endPoint, ref position);
 
                 if (dist < currentDist)
                 {
@@ -354,18 +352,18 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
 
         public KeyValuePair<long, Point> GetClosestPoint(Point position, Dictionary<long, Point> timePoints, out double distance)
         {
-            var returnMe = new KeyValuePair<long, Point>(-1, new Point());
+            var closestPair = new KeyValuePair<long, Point>(-1, new Point());
             double dist = Double.MaxValue;
 
-            foreach (var tP in timePoints)
+            foreach (var pair in timePoints)
             {
-                Point point = tP.Value;
+                Point point = pair.Value;
                 double d = GeometryHelper.PointDistance(ref position, ref point);
 
                 if (d < dist)
                 {
                     dist = d;
-                    returnMe = tP;
+                    closestPair = pair;
                 }
             }
 
@@ -377,23 +375,23 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 return new KeyValuePair<long, Point>(-1, new Point());
             }
 
-            return returnMe;
+            return closestPair;
         }
 
         public VideoSyncPoint GetClosestSyncPoint(Point position, List<VideoSyncPoint> syncPoints, out double distance)
         {
-            VideoSyncPoint returnMe = null;
+            VideoSyncPoint closestSyncPoint = null;
             double dist = Double.MaxValue;
 
-            foreach (var tP in syncPoints)
+            foreach (var syncPoint in syncPoints)
             {
-                Point point = tP.SyncPoint;
+                Point point = syncPoint.SyncPoint;
                 double d = GeometryHelper.PointDistance(ref position, ref point);
 
                 if (d < dist)
                 {
                     dist = d;
-                    returnMe = tP;
+                    closestSyncPoint = syncPoint;
                 }
             }
 
@@ -404,7 +402,7 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
                 return null;
             }
 
-            return returnMe;
+            return closestSyncPoint;
         }
     }
 }

@@ -121,13 +121,13 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                     //merken/setzen der Punkte für den aktuellen Segment
                     var pointCount = endPoint.Id - startPoint.Id;
                     var points = UniformPoints(segment, pointCount);
-                    int pointCountMerk = 0;
+                    int pointIndex = 0;
                     foreach (var point in points)
                     {
                         // Both ends of the segment get their time: the end is the next segment's
                         // start again, at the same position.
-                        PointTimeData[startPoint.Id + pointCountMerk] = point;
-                        pointCountMerk++;
+                        PointTimeData[startPoint.Id + pointIndex] = point;
+                        pointIndex++;
                     }
 
                     lastPoint = videoSyncPoint;
@@ -188,9 +188,9 @@ namespace TALVEVO.TourManagerV3.TourEditor.VideoSync
                 {
                     // The message carries every point built so far, so a failure can be traced
                     // back to the exact coordinate.
-                    var vidException = "SavePoints2Db Crash für Tour mit Id " + _currentTourId + ": " + Environment.NewLine +  "Folgende Punkte sollten hinzugefügt werden: " + Environment.NewLine + Environment.NewLine + debugString + Environment.NewLine + Environment.NewLine + "Folgende Exception ist augetreten: " + Environment.NewLine + e.ToString();
-                    Norrelix.Log.Producer.Logging.Log.LogError(vidException);
-                    throw new Exception(vidException);
+                    var errMsg = "SavePoints2Db Crash für Tour mit Id " + _currentTourId + ": " + Environment.NewLine +  "Folgende Punkte sollten hinzugefügt werden: " + Environment.NewLine + Environment.NewLine + debugString + Environment.NewLine + Environment.NewLine + "Folgende Exception ist augetreten: " + Environment.NewLine + e.ToString();
+                    Norrelix.Log.Producer.Logging.Log.LogError(errMsg);
+                    throw new Exception(errMsg);
                 }
             }
         }
