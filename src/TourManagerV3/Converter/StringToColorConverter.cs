@@ -27,13 +27,13 @@ namespace TALVEVO.TourManagerV3.Converter
             }
             else
             {
-                foreach (var pS in s.Split(','))
+                foreach (var part in s.Split(','))
                 {
                     // A part that is not a number or is out of byte range becomes 0. For example,
                     // "10,abc,300" gives (10,0,0).
                     try
                     {
-                        var b = System.Convert.ToByte(pS);
+                        var b = System.Convert.ToByte(part);
                         result.Add(b);
                     }
                     catch

@@ -381,19 +381,19 @@ namespace TALVEVO.TourManagerV3.UserControls
         /// </summary>
         private void TheMap_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
         {
-            TALVEVO.TourManagerV3.TourEditor.Helper.ViewPortLocation point = new ViewPortLocation(e.GetPosition(TheMap), TheMap);
+            var point = new ViewPortLocation(e.GetPosition(TheMap), TheMap);
             ViewModel?.CurrentStateHandler?.MouseDown(point, e);
         }
 
         private void TheMap_OnMouseLeftButtonUp(object sender, MouseButtonEventArgs e)
         {
-            TALVEVO.TourManagerV3.TourEditor.Helper.ViewPortLocation point = new ViewPortLocation(e.GetPosition(TheMap), TheMap);
+            var point = new ViewPortLocation(e.GetPosition(TheMap), TheMap);
             ViewModel?.CurrentStateHandler?.MouseUp(point, e);
         }
 
         private void TheMap_OnMouseMove(object sender, MouseEventArgs e)
         {
-            TALVEVO.TourManagerV3.TourEditor.Helper.ViewPortLocation point = new ViewPortLocation(e.GetPosition(TheMap), TheMap);
+            var point = new ViewPortLocation(e.GetPosition(TheMap), TheMap);
             ViewModel?.CurrentStateHandler?.MouseMove(point, e);
         }
 

@@ -96,7 +96,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
                 {
                     projectMasterDb.AdvertisementPassword = Utilities.GetMD5Hash(newPassword);
                 }
-                int ret = await Db.SaveChangesAsync();
+                await Db.SaveChangesAsync();
             }
             catch (Exception exception)
             {

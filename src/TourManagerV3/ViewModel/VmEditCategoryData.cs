@@ -227,7 +227,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
                     {
                         // Only the message is appended, so the "Property:" prefix is not followed
                         // by a property name.
-                        errors += "Property: " + ve.ErrorMessage + Environment.NewLine; ;
+                        errors += "Property: " + ve.ErrorMessage + Environment.NewLine;
                     }
                 }
             }

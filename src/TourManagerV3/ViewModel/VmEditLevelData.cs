@@ -245,7 +245,7 @@ namespace TALVEVO.TourManagerV3.ViewModel
                 {
                     foreach (var ve in eve.ValidationErrors)
                     {
-                        errors += "Property: " + ve.ErrorMessage + Environment.NewLine; ;
+                        errors += "Property: " + ve.ErrorMessage + Environment.NewLine;
                     }
                 }
             }

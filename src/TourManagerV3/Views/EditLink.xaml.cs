@@ -44,7 +44,7 @@ namespace TALVEVO.TourManagerV3.Views
 
         #region Properties
         /// <summary>
-        /// Gets or sets possible typed vievmodel
+        /// Gets or sets possible typed viewmodel
         /// </summary>
         public VmEditLink ViewModel
         {

@@ -40,7 +40,7 @@ namespace TALVEVO.TourManagerV3.Views
 
         #region Properties
         /// <summary>
-        /// Gets or sets possible typed vievmodel
+        /// Gets or sets possible typed viewmodel
         /// </summary>
         public VmMediaPicker ViewModel
         {

@@ -103,7 +103,7 @@ namespace TALVEVO.TourManagerV3.Views
 
         #region Properties
         /// <summary>
-        /// Gets or sets possible typed vievmodel
+        /// Gets or sets possible typed viewmodel
         /// </summary>
         public VmProjectGroups ViewModel
         {
