@@ -185,18 +185,18 @@ namespace TALVEVO.TourManagerV3.TourEditor.StateHandler
         public void GetClosestElement(Point position, out Segment segment, out int point)
         {
             Console.WriteLine("EditorState - GetClosestElement");
-            var dist1 = GetClosestSegment(position, out double segDist);
-            var dist2 = GetClosestPoint(position, out double pointDist);
+            var closestSegment = GetClosestSegment(position, out double segDist);
+            var closestPoint = GetClosestPoint(position, out double pointDist);
             // Point will always have some distance to mouse, but shouldn't be selected if too big.
             if (segDist < pointDist && pointDist > MaxPointPreverenceDistance)
             {
-                segment = dist1;
+                segment = closestSegment;
                 point = -1;
                 return;
             }
 
             segment = null;
-            point = dist2;
+            point = closestPoint;
         }
 
         /// <summary>
